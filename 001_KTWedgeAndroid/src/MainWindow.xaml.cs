@@ -627,7 +627,7 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Data Delimiter", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)DataDelimiter.CR)
+                if (value > (uint)DataDelimiter.Pipe)
                 {
                     value = (uint)DataDelimiter.Tab; // DEFAULT_DATA_DELIMITER
                 }
@@ -699,9 +699,9 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Location of Quantity", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)AttachQuantityLocation.End_Of_Field)
+                if (value > (uint)AttachQuantityLocation.Start_Of_Field)
                 {
-                    value = (uint)AttachQuantityLocation.Before_Serial; // DEFAULT_LOCATION_OF_QUANTITY
+                    value = (uint)AttachQuantityLocation.End_Of_Field; // DEFAULT_LOCATION_OF_QUANTITY
                 }
                 _ktSettings.locationOfQuantity = (AttachQuantityLocation)value;
 
@@ -709,9 +709,9 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Location of Serial No", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)SerialNumberLocation.End_Of_Record)
+                if (value > (uint)SerialNumberLocation.Start_Of_Record)
                 {
-                    value = (uint)SerialNumberLocation.Beginning_Of_Record; // DEFAULT_LOCATION_OF_SERIAL_NO
+                    value = (uint)SerialNumberLocation.End_Of_Record; // DEFAULT_LOCATION_OF_SERIAL_NO
                 }
                 _ktSettings.locationOfSerialNo = (SerialNumberLocation)value;
 
@@ -724,7 +724,7 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Order of Data", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)DataOrder.TimeStamp_Data_Type)
+                if (value > (uint)DataOrder.Timestamp_Type_Data)
                 {
                     value = (uint)DataOrder.Data_Timestamp_Type; // DEFAULT_DATA_ORDER
                 }
@@ -741,7 +741,7 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Record Delimiter", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)RecordDelimiter.LF)
+                if (value > (uint)RecordDelimiter.CRandLF)
                 {
                     value = (uint)RecordDelimiter.CRandLF; // DEFAULT_RECORD_DELIMITER
                 }
@@ -818,7 +818,7 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Operation Type", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)OperationType.Continuous)
+                if (value > (uint)OperationType.Multiple)
                 {
                     value = (uint)OperationType.Single; // DEFAULT_OPERATION_TYPE
                 }
@@ -836,7 +836,7 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Selection Mode", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)SelectionMode.Configuration)
+                if (value > (uint)SelectionMode.Selected)
                 {
                     value = (uint)SelectionMode.All; // DEFAULT_SELECTION_MODE;
                 }
@@ -850,7 +850,7 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Data Destination", null) as byte[];
                 value = GetUInt32Value(data);
-                if (value > (uint)DataDestination.File_And_Inner_Database)
+                if (value > (uint)DataDestination.Application)
                 {
                     value = (uint)DataDestination.File; // DEFAULT_DATA_DESTINATION
                 }

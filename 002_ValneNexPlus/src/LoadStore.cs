@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Microsoft.Win32;
+using Setup;
 
 namespace ValneNex
 {
@@ -607,6 +608,6 @@ namespace ValneNex
 
 		private const string VALNENEX_REGISTRY_PATH = "Software\\ELNOTRA\\ValneNex Plus\\Settings";
 
-		public ValneNex.KTSettings ktSettings;
+		public KTSettings ktSettings;
 	}
 }
