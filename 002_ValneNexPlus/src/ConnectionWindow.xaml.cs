@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using ValneNex.Log;
+using Setup;
 
-using KDCReader;
 using System.Windows.Controls;
 
 namespace ValneNex

@@ -1,4 +1,3 @@
-using KDCReader;
 using ElnoTra.KDC.SDK;
 using ValneNex.Common;
 using System;

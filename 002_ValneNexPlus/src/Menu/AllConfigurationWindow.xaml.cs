@@ -195,7 +195,7 @@ namespace ValneNex.Menu
                         }
                         catch (Exception e)
                         {
-                            window.Text = (string)Application.Current.TryFindResource("configuration_import_fail");
+                            window.Text = (string)Application.Current.TryFindResource("import_configuration_fail");
                         }
                         finally
                         {

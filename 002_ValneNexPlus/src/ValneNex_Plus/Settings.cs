@@ -1,6 +1,8 @@
 using ValneNex.Common;
 using System.Collections.ObjectModel;
 using System.Windows;
+using Setup;
+using ValneNex.Log;
 
 namespace ValneNex
 {
@@ -85,7 +87,7 @@ namespace ValneNex
 
 		private void _btnKDCMenuSettings_Click(object sender, RoutedEventArgs e) {
 			if (_wrapperIndex == -1) {
-				if ((_appData != null) && (_appData.ktSettings.operationType == SettingsCommon.KTOperationType.REAL_TIME_LINK)) {
+				if ((_appData != null) && (_appData.ktSettings.operationType == OperationType.Single)) {
 					System.Windows.MessageBox.Show("Please connect KDC", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
 				}
 				else {

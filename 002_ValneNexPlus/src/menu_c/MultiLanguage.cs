@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -198,18 +199,31 @@ namespace ValneNex.Menu.Language
             }
         }
 
-        static readonly byte[] ksfont;
+        static readonly byte[] ksfont = LoadFont("KsFont.bin");
         public byte[] KsFont
         {
             get { return ksfont; }
         }
-        static readonly byte[] kanjifont;
+        static readonly byte[] kanjifont = LoadFont("KanjiFont.bin");
         public byte[] KanjiFont
         {
             get { return kanjifont; }
         }
 
         public static MultiLanguage Instance { get; } = new MultiLanguage();
+
+        /// <summary>
+        /// A font table embedded from menu_c/Fonts (blank placeholders of the font sizes; the real tables are the maker's).
+        /// </summary>
+        static byte[] LoadFont(string fileName)
+        {
+            using (Stream stream = typeof(MultiLanguage).Assembly.GetManifestResourceStream("ValneNex.Fonts." + fileName))
+            using (MemoryStream memory = new MemoryStream())
+            {
+                stream.CopyTo(memory);
+                return memory.ToArray();
+            }
+        }
         byte[] Transform(string[] data, Encoding encoding)
         {
             List<byte> bytes = new List<byte>();

@@ -1,7 +1,4 @@
 using ValneNex.Common;
-using ValneNex.Container;
-using ValneNex.Database.Model;
-using ValneNex.Setting;
 using ElnoTra.KDC.SDK;
 using Microsoft.Win32;
 using System;

@@ -12,7 +12,7 @@ namespace ValneNex.Menu
         {
             InitializeComponent();
 
-            this.DataContext = this;
+            Loaded += (sender, e) => this.DataContext = this;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

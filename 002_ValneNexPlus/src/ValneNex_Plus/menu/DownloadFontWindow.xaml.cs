@@ -53,7 +53,7 @@ namespace ValneNex.Menu
 
         private void InitializeLanguageInformation()
         {
-            var ml = MultiLanguage.Instance;
+            var ml = ValneNex.Menu.Language.MultiLanguage.Instance;
 
             languages = new List<LanguageInfo>();
             languages.Add(new LanguageInfo() { Name = "English", Data = ml.English, Start = ENGLISH_STRING_ADDR });

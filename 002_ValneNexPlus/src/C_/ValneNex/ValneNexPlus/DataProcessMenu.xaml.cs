@@ -11,6 +11,7 @@ using ValneNex.Common;
 using ElnoTra.KDC.SDK;
 using System.Windows;
 using System.Windows.Controls;
+using DataFormat = ElnoTra.KDC.SDK.DataFormat;
 
 
 

@@ -57,12 +57,6 @@ namespace ValneNex
                     _btnMenuNFC.IsEnabled = (_kdcReaderWrapper.kdcReader.IsNFCModuleAttached() || _kdcReaderWrapper.kdcReader.IsUHFSupported());
                 }
 
-                if (!_kdcReaderWrapper.kdcReader.IsWiFiSupported())
-                {
-                    _btnMenuWiFi.IsEnabled = false;
-                    _btnMenuWiFi.Visibility = Visibility.Collapsed;
-                }
-
                 if (!_kdcReaderWrapper.kdcReader.IsUHFSupported())
                 {
                     _btnMenuUHF.IsEnabled = false;
@@ -197,12 +191,6 @@ namespace ValneNex
         {
             NFCMenu nFCMenu = new NFCMenu();
             nFCMenu.ShowDialog(this, _kdcReaderWrapper);
-        }
-
-        private void _btnMenuWiFi_Click(object sender, RoutedEventArgs e)
-        {
-            WiFiMenu wiFiMenu = new WiFiMenu();
-            wiFiMenu.ShowDialog(this, _kdcReaderWrapper);
         }
 
         private void _btnMenuUHF_Click(object sender, RoutedEventArgs e)
