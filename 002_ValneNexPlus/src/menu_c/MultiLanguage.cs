@@ -224,6 +224,7 @@ namespace ValneNex.Menu.Language
                 return memory.ToArray();
             }
         }
+
         byte[] Transform(string[] data, Encoding encoding)
         {
             List<byte> bytes = new List<byte>();
