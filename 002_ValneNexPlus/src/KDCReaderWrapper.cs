@@ -210,8 +210,11 @@ namespace ValneNex
             nameANDnumber = kdcReader.GetKDCModelName() + " " + kdcReader.GetSerialNumber();
             BTFwVersion = kdcReader.GetBluetoothFirmwareVersion();
 
+            bool isVersion3 = version >= new Version(3, 0);
+            bool isVersion310 = version >= new Version(3, 10);
+
             IsNewTypeByte = kdcReader.IsModel2D();
-            IsHanXinEnabled = IsNewTypeByte && version >= new Version(3, 0);
+            IsHanXinEnabled = IsNewTypeByte && isVersion3;
             IsKDC180 = model.Contains("KDC180");
             IsJapanese = firmware.Contains("J");
             IsRFirmwareSupported = firmware.Contains("R");
@@ -219,17 +222,17 @@ namespace ValneNex
             IsOTGSupported = IsNewArchitecture;
             IsAppGenEnabled = version >= new Version(2, 0);
             IsDBLookUpEnabled = IsAppGenEnabled;
-            IsInventoryEnabled = version >= new Version(3, 0);
-            IsMultiLanguageSupported = version >= new Version(3, 0);
-            IsHibernationSupported = version >= new Version(3, 0);
-            IsBitmapEnabled = version >= new Version(3, 0);
-            IsConfigurationSupported = version >= new Version(3, 0);
-            IsDBFourthFieldSupported = version >= new Version(3, 10);
-            IsInventoryNumberOfFieldsSupported = version >= new Version(3, 10);
-            MaxRecord = version >= new Version(3, 10) ? MAX_RECORD : LEGACY_MAX_RECORD;
+            IsInventoryEnabled = isVersion3;
+            IsMultiLanguageSupported = isVersion3;
+            IsHibernationSupported = isVersion3;
+            IsBitmapEnabled = isVersion3;
+            IsConfigurationSupported = isVersion3;
+            IsDBFourthFieldSupported = isVersion310;
+            IsInventoryNumberOfFieldsSupported = isVersion310;
+            MaxRecord = isVersion310 ? MAX_RECORD : LEGACY_MAX_RECORD;
             IsBTNetworkEnabled = !string.IsNullOrEmpty(BTFwVersion);
             IsBTDiscoveringEnabled = IsBTNetworkEnabled && BTFwVersion.StartsWith("v");
-            IsSupportBTFriendName = IsBTNetworkEnabled && version >= new Version(3, 10);
+            IsSupportBTFriendName = IsBTNetworkEnabled && isVersion310;
         }
         #endregion
     }

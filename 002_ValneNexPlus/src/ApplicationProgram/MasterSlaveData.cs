@@ -12,9 +12,9 @@ namespace ValneNex.ApplicationProgram
             Continuous
         }
 
-        private int _masterStart;
-        private int _slaveStart;
-        private int _compareLength;
+        private int _masterStart = 1;
+        private int _slaveStart = 1;
+        private int _compareLength = 0;
 
         public int masterStart { get { return _masterStart; } set { Set(ref _masterStart, value); } }
         public int slaveStart { get { return _slaveStart; } set { Set(ref _slaveStart, value); } }

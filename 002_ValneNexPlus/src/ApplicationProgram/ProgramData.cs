@@ -112,7 +112,7 @@ namespace ValneNex.ApplicationProgram
         {
             appMode = AppMode.AppGenerate;
             appGen = new AppGenData();
-            masterSlave = new MasterSlaveData { masterStart = 1, slaveStart = 1, compareLength = 0 };
+            masterSlave = new MasterSlaveData();
             pickBin = new PickBinData();
             db = new DBLookupData();
             inventory = new InventoryData();
@@ -192,7 +192,7 @@ namespace ValneNex.ApplicationProgram
 
             AppMode mode = (AppMode)data[3];
             AppGenData newAppGen = new AppGenData();
-            MasterSlaveData newMasterSlave = new MasterSlaveData { masterStart = 1, slaveStart = 1, compareLength = 0 };
+            MasterSlaveData newMasterSlave = new MasterSlaveData();
             PickBinData newPickBin = new PickBinData();
             DBLookupData newDb = new DBLookupData();
             InventoryData newInventory = new InventoryData();
