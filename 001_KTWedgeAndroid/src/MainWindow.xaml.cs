@@ -376,8 +376,8 @@ namespace Setup
         {
             if (Environment.Is64BitOperatingSystem)
             { 
-                VALNENEX_ROOT_FOLDER = @"C:\Program Files (x86)\KOAMTAC";
-                KDC_DRIVER_INF_FOLDER = @"C:\Program Files (x86)\KOAMTAC\ValneNex Plus\INF";
+                VALNENEX_ROOT_FOLDER = @"C:\Program Files (x86)\ELNOTRA";
+                KDC_DRIVER_INF_FOLDER = @"C:\Program Files (x86)\ELNOTRA\ValneNex Plus\INF";
             }
             else
             {
