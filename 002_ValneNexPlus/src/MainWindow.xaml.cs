@@ -38,15 +38,29 @@ namespace ValneNex
 
             DataContext = this;
             _comboBoxPort.ItemsSource = SerialPort.GetPortNames();
-            _comboBoxPort.SelectedItem = _appData.connectedDeviceLatest.comPort;
+            _comboBoxPort.Text = _appData.connectedDeviceLatest.comPort;
+
+            if (_appData.ktSettings.synchronizationSettings.minimizeOnStart)
+            {
+                WindowState = WindowState.Minimized;
+            }
         }
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Automatic operation: connect to the last connected KDC at start
-            if (_appData.ktSettings.operationMode == OperationMode.Automatic && !string.IsNullOrEmpty(_appData.connectedDeviceLatest.comPort))
+            string comPort = _appData.connectedDeviceLatest.comPort;
+            if (_appData.ktSettings.operationMode == OperationMode.Automatic && !string.IsNullOrEmpty(comPort))
             {
-                Connect(_appData.connectedDeviceLatest.comPort);
+                if (_appData.ktSettings.synchronizationSettings.confirmConnection)
+                {
+                    string message = string.Format((string)Application.Current.TryFindResource("confirm_auto_connection"), comPort);
+                    if (MessageBox.Show(this, message, "ValneNex Plus", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                    {
+                        return;
+                    }
+                }
+                Connect(comPort);
             }
         }
 
@@ -90,6 +104,7 @@ namespace ValneNex
                 ShowWarningMessageBox("no_kdc_connected");
                 return;
             }
+            wrapper.IsSelected = true;
 
             KDCSettings kdcSettings = _appData.kdcSettingsList.FirstOrDefault(s => s.nameAndNumber == wrapper.nameANDnumber);
             if (kdcSettings != null)
@@ -147,10 +162,7 @@ namespace ValneNex
 
         private void _btnConnect_Click(object sender, RoutedEventArgs e)
         {
-            if (_comboBoxPort.SelectedItem is string comPort)
-            {
-                Connect(comPort);
-            }
+            Connect(_comboBoxPort.Text.Trim());
         }
 
         private void _btnDisconnect_Click(object sender, RoutedEventArgs e)

@@ -537,7 +537,10 @@ namespace ValneNex
                 settings.applicationSettings.combineStepData = (bool)_chkBoxSynchConsolidateSteps.IsChecked;
                 settings.applicationSettings.attachQty = (bool)_chkBoxSynchAttachQuantity.IsChecked;
                 settings.applicationSettings.attachZeroQty = (bool)_chkBoxSynchAttachZeroQuantity.IsChecked;
-                settings.locationOfQuantity = (AttachQuantityLocation)_comboBoxSynchAttachQuantityPos.SelectedIndex;
+                if (_comboBoxSynchAttachQuantityPos.SelectedIndex >= 0)
+                {
+                    settings.locationOfQuantity = (AttachQuantityLocation)_comboBoxSynchAttachQuantityPos.SelectedIndex;
+                }
                 settings.applicationSettings.attachMasterSlaveFlag = (bool)_chkBoxSynchAttachMasterSlave.IsChecked;
 
                 if (settings.synchronizationSettings.syncSystemTime)

@@ -78,6 +78,9 @@ namespace ValneNex
         private bool _sendPowerOffMessageBTMenu = false;
         private bool _autoPairingBTMenu = false;
         private int _profileBTMenu = 0;
+        private bool _authChipInstalledBTMenu = false;
+        private bool _isMFISupportedBTMenu = false;
+        private bool _isMFIEnabledBTMenu = false;
         private string _pinCodeBTMenu = String.Empty;
         private string _fwVerBTMenu = String.Empty;
         private bool _sendWakeupNullsBTMenu = false;
@@ -314,6 +317,11 @@ namespace ValneNex
                     {
                         isMFIEnabled = this._kdcReaderWrapper.kdcReader.ISMFiModeEnabled();
                     }
+
+                    // Kept for SetBluetoothMenu, which undoes the mapping of the profile to the list below
+                    this._authChipInstalledBTMenu = authChipInstalled;
+                    this._isMFISupportedBTMenu = isMFISupported;
+                    this._isMFIEnabledBTMenu = isMFIEnabled;
 
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -595,6 +603,19 @@ namespace ValneNex
                                 // SPP2.0 -> BLE SPP
                                 profile = 7;
                             }
+                        }
+                        else if (this._authChipInstalledBTMenu && this._isMFIEnabledBTMenu)
+                        {
+                            // "SPP", "iPhone"
+                            if (profile == 1)
+                            {
+                                profile = 2;
+                            }
+                        }
+                        else if ((this._isMFISupportedBTMenu || !this._authChipInstalledBTMenu) && profile >= 2)
+                        {
+                            // The list leaves out "iPhone" (profile 2)
+                            profile++;
                         }
 
                         this._kdcReaderWrapper.kdcReader.SetBluetoothProfile((BluetoothProfile)profile);
