@@ -17,6 +17,8 @@ namespace ValneNex.Tests
             program.appGen.steps[1].isStepEnable = true;
             program.appGen.steps[1].isNextStepEnable = true;
             program.appGen.steps[1].nextStep = 2;
+            program.appGen.steps[1].title = "Location";
+            program.appGen.steps[2].message = "Scan the item ✓";
             FilterData filter = program.appGen.steps[2].filter;
             filter.isFilterEnable = true;
             filter.isMinLenEnable = true;
@@ -47,14 +49,17 @@ namespace ValneNex.Tests
         public void AnExportedProgramImportsAsTheSameProgram(AppMode mode, bool fourthField)
         {
             byte[] file = Sample(mode).GetData(fourthField);
+            // The windows work an inventory program with its database as InventoryWithoutDB and isDBDownloaded
+            AppMode expected = mode == AppMode.InventoryWithDB ? AppMode.InventoryWithoutDB : mode;
 
             ProgramData probe = new ProgramData();
             probe.SetDataEx(file, fourthField);
-            Assert.Equal(mode, probe.appMode);
+            Assert.Equal(expected, probe.appMode);
 
             ProgramData imported = new ProgramData();
             imported.SetData(file, fourthField);
-            Assert.Equal(mode, imported.appMode);
+            Assert.Equal(expected, imported.appMode);
+            Assert.Equal(mode == AppMode.InventoryWithDB, imported.inventory.isDBDownloaded);
             Assert.Equal(file, imported.GetData(fourthField));
         }
 
@@ -65,6 +70,8 @@ namespace ValneNex.Tests
             imported.SetData(Sample(AppMode.AppGenerate).GetData(true), true);
             Assert.True(imported.appGen.steps[1].isNextStepEnable);
             Assert.Equal(2, imported.appGen.steps[1].nextStep);
+            Assert.Equal("Location", imported.appGen.steps[1].title);
+            Assert.Equal("Scan the item ✓", imported.appGen.steps[2].message);
             FilterData filter = imported.appGen.steps[2].filter;
             Assert.True(filter.isFilterEnable && filter.isMinLenEnable && filter.isNotMoveToNextStep);
             Assert.Equal(new[] { 4, 256, 3 }, new[] { filter.minLen, filter.maxLen, filter.dataPos });
@@ -72,7 +79,6 @@ namespace ValneNex.Tests
             Assert.Equal(0x81u, filter.symbol);
 
             imported.SetData(Sample(AppMode.InventoryWithDB).GetData(false), false);
-            Assert.True(imported.inventory.isDBDownloaded);
             Assert.Equal(3, imported.inventory.numberOfFields);
             Assert.Equal(5, imported.inventory.filter.partialStart);
         }

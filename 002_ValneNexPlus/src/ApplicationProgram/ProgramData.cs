@@ -22,11 +22,15 @@ namespace ValneNex.ApplicationProgram
             private bool _isNextStepEnable;
             private int _nextStep;
             private FilterData _filter = new FilterData();
+            private string _title = string.Empty;
+            private string _message = string.Empty;
 
             public bool isStepEnable { get { return _isStepEnable; } set { Set(ref _isStepEnable, value); } }
             public bool isNextStepEnable { get { return _isNextStepEnable; } set { Set(ref _isNextStepEnable, value); } }
             public int nextStep { get { return _nextStep; } set { Set(ref _nextStep, value); } }
             public FilterData filter { get { return _filter; } set { Set(ref _filter, value); } }
+            public string title { get { return _title; } set { Set(ref _title, value ?? string.Empty); } }
+            public string message { get { return _message; } set { Set(ref _message, value ?? string.Empty); } }
         }
 
         public class AppGenData
@@ -148,6 +152,8 @@ namespace ValneNex.ApplicationProgram
                             writer.Write((byte)((step.isStepEnable ? 1 : 0) | (step.isNextStepEnable ? 2 : 0)));
                             writer.Write(ToByte(step.nextStep));
                             Write(writer, step.filter);
+                            Write(writer, step.title);
+                            Write(writer, step.message);
                         }
                         break;
                     case AppMode.OnetimeMasterSlave:
@@ -211,6 +217,8 @@ namespace ValneNex.ApplicationProgram
                                 step.isNextStepEnable = (flags & 2) != 0;
                                 step.nextStep = reader.ReadByte();
                                 step.filter = ReadFilter(reader);
+                                step.title = ReadString(reader);
+                                step.message = ReadString(reader);
                             }
                             break;
                         case AppMode.OnetimeMasterSlave:
@@ -233,7 +241,9 @@ namespace ValneNex.ApplicationProgram
                         default:
                             newInventory.numberOfFields = reader.ReadByte();
                             newInventory.filter = ReadFilter(reader);
+                            // The windows work an inventory program as InventoryWithoutDB, isDBDownloaded telling the database
                             newInventory.isDBDownloaded = mode == AppMode.InventoryWithDB;
+                            mode = AppMode.InventoryWithoutDB;
                             break;
                     }
                 }
@@ -287,7 +297,12 @@ namespace ValneNex.ApplicationProgram
             writer.Write(ToUInt16(filter.dataPos));
             writer.Write(ToUInt16(filter.partialStart));
             writer.Write(ToUInt16(filter.partialLength));
-            byte[] value = Encoding.UTF8.GetBytes(filter.dataValue);
+            Write(writer, filter.dataValue);
+        }
+
+        private static void Write(BinaryWriter writer, string text)
+        {
+            byte[] value = Encoding.UTF8.GetBytes(text);
             writer.Write(ToByte(value.Length));
             writer.Write(value);
         }
@@ -308,16 +323,21 @@ namespace ValneNex.ApplicationProgram
                 maxLen = reader.ReadUInt16(),
                 dataPos = reader.ReadUInt16(),
                 partialStart = reader.ReadUInt16(),
-                partialLength = reader.ReadUInt16()
+                partialLength = reader.ReadUInt16(),
+                dataValue = ReadString(reader)
             };
+            return filter;
+        }
+
+        private static string ReadString(BinaryReader reader)
+        {
             int length = reader.ReadByte();
             byte[] value = reader.ReadBytes(length);
             if (value.Length != length)
             {
                 throw new EndOfStreamException();
             }
-            filter.dataValue = Encoding.UTF8.GetString(value);
-            return filter;
+            return Encoding.UTF8.GetString(value);
         }
 
         private static byte ToByte(int value)

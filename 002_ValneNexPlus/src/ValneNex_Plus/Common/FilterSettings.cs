@@ -24,7 +24,7 @@ namespace ValneNex.Common
         public FilterSettings(bool is2dModel, bool isHaxinSupported)
         {
             InitializeComponent();
-            DataContext = this;
+            Loaded += (sender, e) => DataContext = this;
             this.is2dModel = is2dModel;
             this.isHaxinSupported = isHaxinSupported;
 
