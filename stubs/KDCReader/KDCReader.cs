@@ -1,27 +1,50 @@
-// Stand-in for the KDC SDK (ElnoTra.KDC.SDK) and for the KDC at the other end of its connection, written from the
+// Stand-in for the KDC SDK (ElnoTra.KDC.SDK) and for the KDCs at the other end of its connections, written from the
 // calls ValneNex Plus makes; neither the SDK nor a device can be had here.
 //
-// The KDC it stands for is one plain model: a KDC200 (1D, Bluetooth SPP), serial number K200000001, firmware
-// v3.12.0 (build 2020.05.27), Bluetooth firmware v1.2L6, 8 MB of external memory, no MSR, NFC, UHF, BLE or MFi.
-// It has 2 MB of barcode memory, a record taking 32 bytes, and comes with the three barcodes of InitialBarcodes
-// stored. Every setting keeps the value it is set to until SetFactoryDefault() brings back the initial values; bulk
-// data (application program and database, bitmaps, configuration, Bluetooth hosts, fonts) is kept as given. On a
-// reader that is not connected nothing changes and every getter returns its empty value.
+// Each serial port COM<n> is one KDC, kept for the life of the program: reconnecting, or a new reader on the same
+// port, finds it as it was left. Its serial number is its model's prefix and n (COM7: K200000007). The number's
+// parity chooses the model:
+// - odd n: a KDC200, 1D, firmware v3.12.0 (build 2020.05.27), Bluetooth SPP firmware v1.3.0 (auto SPP pairing), no
+//   MSR, NFC, UHF or BLE; its configuration page is flash sector 1023 (256 bytes);
+// - even n: a KDC480, 2D, firmware v4.2.0R (build 2021.03.15; new architecture, its configuration page is the
+//   512-byte system configuration), BLE Bluetooth firmware 050030 (Social Distance Finding), MSR, an NFC module and
+//   a UHF module.
+// Both read PDF417, have no iOS authentication chip or MFi, 8 MB of external memory and 2 MB of barcode memory (a
+// record taking 32 bytes), and come with the three barcodes of InitialBarcodes stored. The two Bluetooth hosts in
+// range of every KDC are those of HostsInRange. Every setting keeps the value it is set to until SetFactoryDefault()
+// brings back the initial values, and the configuration page carries all of them (see PageSettings); bulk data
+// (application program and database, bitmaps, Bluetooth hosts, fonts) is kept as given. On a reader that is not
+// connected nothing changes and every getter returns its empty value.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 
 namespace ElnoTra.KDC.SDK
 {
     public class KDCReader : IDisposable
     {
-        #region The KDC it stands for
-        private const string MODEL_NAME = "KDC200";
-        private const string SERIAL_NUMBER = "K200000001";
-        private const string FIRMWARE_VERSION = "v3.12.0";
-        private const string FIRMWARE_BUILD_VERSION = "2020.05.27";
-        private const string BLUETOOTH_FIRMWARE_VERSION = "v1.2L6";
-        private const string BLUETOOTH_MAC_ADDRESS = "0019010A2B3C";
+        #region The KDCs it stands for
+        private class Model
+        {
+            public string Name, SerialPrefix, Firmware, FirmwareBuild, BluetoothFirmware;
+            public bool Is2D, MSR, NFC, UHF, BLE, PDF417;
+        }
+
+        private static readonly Model Model1D = new Model
+        {
+            Name = "KDC200", SerialPrefix = "K200", Firmware = "v3.12.0", FirmwareBuild = "2020.05.27", BluetoothFirmware = "v1.3.0",
+            PDF417 = true
+        };
+
+        private static readonly Model Model2D = new Model
+        {
+            Name = "KDC480", SerialPrefix = "K480", Firmware = "v4.2.0R", FirmwareBuild = "2021.03.15", BluetoothFirmware = "050030",
+            Is2D = true, MSR = true, NFC = true, UHF = true, BLE = true, PDF417 = true
+        };
+
         private const int EXTERNAL_MEMORY_SIZE = 8;
         private const int BARCODE_MEMORY = 2 * 1024 * 1024;
         private const int RECORD_SIZE = 32;
@@ -29,23 +52,34 @@ namespace ElnoTra.KDC.SDK
         private const int SYSTEM_CONFIGURATION_SIZE = 512;
         private const int BITMAP_COUNT = 100;
         private static readonly string[] InitialBarcodes = { "8801234567893", "4006381333931", "ABC-123" };
+
+        /// <summary>The Bluetooth hosts in range: address and name.</summary>
+        private static readonly string[,] HostsInRange = { { "00155D01A2B3", "OFFICE-PC" }, { "8C8590C4D5E6", "WAREHOUSE-TABLET" } };
         #endregion
 
         #region Device state
-        private readonly object _lock = new object();
-        private readonly Dictionary<string, object> _settings = new Dictionary<string, object>();
-        private readonly List<string> _storedBarcodes = new List<string>(InitialBarcodes);
-        private readonly Dictionary<ushort, byte[]> _bitmaps = new Dictionary<ushort, byte[]>();
-        private readonly Dictionary<uint, byte[]> _fontPages = new Dictionary<uint, byte[]>();
-        private Dictionary<uint, byte[]> _fontTransaction;
-        private byte[] _applicationData;
-        private byte[] _applicationDatabase;
-        private int _applicationDatabaseLastRecord = -1;
-        private byte[] _flashSector = CreateConfiguration(FLASH_SECTOR_SIZE);
-        private byte[] _systemConfiguration = CreateConfiguration(SYSTEM_CONFIGURATION_SIZE);
-        private byte[] _bluetoothInformation = { 0xFE };
-        private TimeSpan _clockOffset = TimeSpan.Zero;
-        private string _portName;
+        /// <summary>One KDC: its model, its number and all it keeps.</summary>
+        private class Device
+        {
+            public Model Model;
+            public int Number;
+            public readonly Dictionary<string, object> Settings = new Dictionary<string, object>();
+            public readonly List<string> StoredBarcodes = new List<string>(InitialBarcodes);
+            public readonly Dictionary<ushort, byte[]> Bitmaps = new Dictionary<ushort, byte[]>();
+            public readonly Dictionary<uint, byte[]> FontPages = new Dictionary<uint, byte[]>();
+            public Dictionary<uint, byte[]> FontTransaction;
+            public byte[] ApplicationData;
+            public byte[] ApplicationDatabase;
+            public int ApplicationDatabaseLastRecord = -1;
+            public byte[] BluetoothInformation = { 0xFE };
+            public TimeSpan ClockOffset = TimeSpan.Zero;
+
+            public string SerialNumber { get { return Model.SerialPrefix + Number.ToString("D6"); } }
+        }
+
+        private static readonly object _lock = new object();
+        private static readonly Dictionary<int, Device> _devices = new Dictionary<int, Device>();
+        private Device _device;
         #endregion
 
         #region Connection
@@ -58,13 +92,19 @@ namespace ElnoTra.KDC.SDK
         /// </summary>
         public bool Connect(string portName)
         {
+            Match port = Regex.Match(portName ?? string.Empty, @"^COM(\d{1,6})$", RegexOptions.IgnoreCase);
+            if (!port.Success)
+            {
+                return false;
+            }
+            int number = int.Parse(port.Groups[1].Value);
             lock (_lock)
             {
-                if (string.IsNullOrEmpty(portName) || !portName.StartsWith("COM", StringComparison.OrdinalIgnoreCase))
+                if (!_devices.TryGetValue(number, out _device))
                 {
-                    return false;
+                    _device = new Device { Model = number % 2 == 1 ? Model1D : Model2D, Number = number };
+                    _devices[number] = _device;
                 }
-                _portName = portName;
                 return true;
             }
         }
@@ -73,7 +113,7 @@ namespace ElnoTra.KDC.SDK
         {
             lock (_lock)
             {
-                _portName = null;
+                _device = null;
             }
         }
 
@@ -81,7 +121,7 @@ namespace ElnoTra.KDC.SDK
         {
             lock (_lock)
             {
-                return _portName != null;
+                return _device != null;
             }
         }
 
@@ -96,43 +136,37 @@ namespace ElnoTra.KDC.SDK
         #region Kept values
         private T Value<T>(string name, T initial)
         {
-            lock (_lock)
+            return OnDevice(device =>
             {
-                if (_portName == null)
-                {
-                    return typeof(T) == typeof(string) ? (T)(object)string.Empty : default(T);
-                }
                 object value;
-                return _settings.TryGetValue(name, out value) ? (T)value : initial;
-            }
+                return device.Settings.TryGetValue(name, out value) ? (T)value : initial;
+            });
         }
 
         private void Keep(string name, object value)
         {
+            OnDevice(device => device.Settings[name] = value);
+        }
+
+        private T OnDevice<T>(Func<Device, T> read)
+        {
             lock (_lock)
             {
-                if (_portName != null)
+                if (_device == null)
                 {
-                    _settings[name] = value;
+                    return typeof(T) == typeof(string) ? (T)(object)string.Empty : default(T);
                 }
+                return read(_device);
             }
         }
 
-        private T Device<T>(Func<T> read)
+        private void OnDevice(Action<Device> write)
         {
             lock (_lock)
             {
-                return _portName != null ? read() : default(T);
-            }
-        }
-
-        private void Device(Action write)
-        {
-            lock (_lock)
-            {
-                if (_portName != null)
+                if (_device != null)
                 {
-                    write();
+                    write(_device);
                 }
             }
         }
@@ -141,38 +175,24 @@ namespace ElnoTra.KDC.SDK
         {
             return data == null ? null : (byte[])data.Clone();
         }
-
-        /// <summary>
-        /// A configuration page as the KDC keeps it: its signature 0x12346587 in bytes 3, 2, 0, 1 and, in the 512-byte
-        /// system configuration, the sum of bytes 12 on in bytes 8 to 11 (all zero here).
-        /// </summary>
-        private static byte[] CreateConfiguration(int size)
-        {
-            byte[] page = new byte[size];
-            page[0] = 0x65;
-            page[1] = 0x87;
-            page[2] = 0x34;
-            page[3] = 0x12;
-            return page;
-        }
         #endregion
 
         #region Identity and capabilities
-        public string ModelName { get { return Value("ModelName", MODEL_NAME); } }
+        public string ModelName { get { return OnDevice(device => device.Model.Name); } }
         public string GetKDCModelName() { return ModelName; }
-        public string GetSerialNumber() { return Value("SerialNumber", SERIAL_NUMBER); }
-        public string GetFirmwareVersion() { return Value("FirmwareVersion", FIRMWARE_VERSION); }
-        public string GetFirmwareBuildVersion() { return Value("FirmwareBuildVersion", FIRMWARE_BUILD_VERSION); }
-        public string GetBluetoothFirmwareVersion() { return Value("BluetoothFirmwareVersion", BLUETOOTH_FIRMWARE_VERSION); }
-        public string GetBluetoothMACAddress() { return Value("BluetoothMACAddress", BLUETOOTH_MAC_ADDRESS); }
-        public int GetExternalMemorySize() { return Value("ExternalMemorySize", EXTERNAL_MEMORY_SIZE); }
-        public bool IsMSRSupported() { return false; }
-        public bool IsNFCSupported() { return false; }
-        public bool IsNFCModuleAttached() { return false; }
-        public bool IsUHFSupported() { return false; }
-        public bool IsUHFModuleAttached() { return false; }
-        public bool IsBLESupported() { return false; }
-        public bool IsModel2D() { return false; }
+        public string GetSerialNumber() { return OnDevice(device => device.SerialNumber); }
+        public string GetFirmwareVersion() { return OnDevice(device => device.Model.Firmware); }
+        public string GetFirmwareBuildVersion() { return OnDevice(device => device.Model.FirmwareBuild); }
+        public string GetBluetoothFirmwareVersion() { return OnDevice(device => device.Model.BluetoothFirmware); }
+        public string GetBluetoothMACAddress() { return OnDevice(device => "0019010A" + device.Number.ToString("X4")); }
+        public int GetExternalMemorySize() { return OnDevice(device => EXTERNAL_MEMORY_SIZE); }
+        public bool IsMSRSupported() { return OnDevice(device => device.Model.MSR); }
+        public bool IsNFCSupported() { return OnDevice(device => device.Model.NFC); }
+        public bool IsNFCModuleAttached() { return OnDevice(device => device.Model.NFC); }
+        public bool IsUHFSupported() { return OnDevice(device => device.Model.UHF); }
+        public bool IsUHFModuleAttached() { return OnDevice(device => device.Model.UHF); }
+        public bool IsBLESupported() { return OnDevice(device => device.Model.BLE); }
+        public bool IsModel2D() { return OnDevice(device => device.Model.Is2D); }
         public bool IsiOSAuthenticationChipInstalled() { return false; }
         public bool IsMfiModeSupported() { return false; }
         public string GetUHFId() { return string.Empty; }
@@ -184,7 +204,7 @@ namespace ElnoTra.KDC.SDK
         #region System
         public void SetFactoryDefault()
         {
-            Device(() => _settings.Clear());
+            OnDevice(device => device.Settings.Clear());
         }
 
         /// <summary>
@@ -192,15 +212,15 @@ namespace ElnoTra.KDC.SDK
         /// </summary>
         public void ResetKDCDevice()
         {
-            Device(() => _portName = null);
+            OnDevice(device => _device = null);
         }
 
-        public int GetNumberOfStoredBarcode() { return Device(() => _storedBarcodes.Count); }
-        public int GetMemoryLeft() { return Device(() => (BARCODE_MEMORY - _storedBarcodes.Count * RECORD_SIZE) / 1024); }
-        public void EraseMemory() { Device(() => _storedBarcodes.Clear()); }
+        public int GetNumberOfStoredBarcode() { return OnDevice(device => device.StoredBarcodes.Count); }
+        public int GetMemoryLeft() { return OnDevice(device => (BARCODE_MEMORY - device.StoredBarcodes.Count * RECORD_SIZE) / 1024); }
+        public void EraseMemory() { OnDevice(device => device.StoredBarcodes.Clear()); }
 
-        public DateTime GetTime() { return Device(() => DateTime.Now + _clockOffset); }
-        public void SetTime(DateTime time) { Device(() => _clockOffset = time - DateTime.Now); }
+        public DateTime GetTime() { return OnDevice(device => DateTime.Now + device.ClockOffset); }
+        public void SetTime(DateTime time) { OnDevice(device => device.ClockOffset = time - DateTime.Now); }
 
         public int GetSleepTimeout() { return Value("SleepTimeout", 60); }
         public void SetSleepTimeout(int seconds) { Keep("SleepTimeout", seconds); }
@@ -225,36 +245,36 @@ namespace ElnoTra.KDC.SDK
         #region Fonts and language strings
         public void BeginDownloadFontTransaction()
         {
-            Device(() => _fontTransaction = new Dictionary<uint, byte[]>());
+            OnDevice(device => device.FontTransaction = new Dictionary<uint, byte[]>());
         }
 
         public void DownloadFontData(byte[] data, uint address)
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                if (_fontTransaction != null && data != null)
+                if (device.FontTransaction != null && data != null)
                 {
-                    _fontTransaction[address] = Copy(data);
+                    device.FontTransaction[address] = Copy(data);
                 }
             });
         }
 
         public void EndDownloadFontTransaction()
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                if (_fontTransaction != null)
+                if (device.FontTransaction != null)
                 {
-                    foreach (KeyValuePair<uint, byte[]> page in _fontTransaction)
+                    foreach (KeyValuePair<uint, byte[]> page in device.FontTransaction)
                     {
-                        _fontPages[page.Key] = page.Value;
+                        device.FontPages[page.Key] = page.Value;
                     }
-                    _fontTransaction = null;
+                    device.FontTransaction = null;
                 }
             });
         }
 
-        public bool IsLanguageStringsAndFontsFound() { return Device(() => _fontPages.Count > 0); }
+        public bool IsLanguageStringsAndFontsFound() { return OnDevice(device => device.FontPages.Count > 0); }
         #endregion
 
         #region Data process
@@ -302,7 +322,7 @@ namespace ElnoTra.KDC.SDK
         public KDCBarcodeOption GetBarcodeOption()
         {
             KDCBarcodeOption option = Value<KDCBarcodeOption>("BarcodeOption", null);
-            return option != null ? option.Copy() : Device(() => new KDCBarcodeOption());
+            return option != null ? option.Copy() : OnDevice(device => new KDCBarcodeOption());
         }
 
         public void SetBarcodeOption(KDCBarcodeOption option)
@@ -320,7 +340,7 @@ namespace ElnoTra.KDC.SDK
             {
                 return symbology.Copy();
             }
-            return Device(() =>
+            return OnDevice(device =>
             {
                 KDCSymbology all = new KDCSymbology();
                 foreach (Symbology each in all.GetAvailableSymbology())
@@ -339,11 +359,10 @@ namespace ElnoTra.KDC.SDK
             }
         }
 
-        public bool IsPDF417Enabled()
-        {
-            KDCSymbology symbology = GetSymbology();
-            return symbology != null && symbology.GetSelectedSymbology().Contains(Symbology.PDF417);
-        }
+        /// <summary>
+        /// Whether the model reads PDF417 (whether it is selected is GetSymbology's).
+        /// </summary>
+        public bool IsPDF417Enabled() { return OnDevice(device => device.Model.PDF417); }
         #endregion
 
         #region MSR
@@ -437,7 +456,7 @@ namespace ElnoTra.KDC.SDK
         public void SetHIDInterCharacterDelay(int milliseconds) { Keep("HIDInterCharacterDelay", milliseconds); }
         public HIDControlCharacter GetHIDControlCharacter() { return Value("HIDControlCharacter", HIDControlCharacter.DISABLE); }
         public void SetHIDControlCharacter(HIDControlCharacter character) { Keep("HIDControlCharacter", character); }
-        public string GetBluetoothName() { return Value("BluetoothName", MODEL_NAME + " " + SERIAL_NUMBER); }
+        public string GetBluetoothName() { return Value("BluetoothName", ModelName + " " + GetSerialNumber()); }
 
         public bool SetBluetoothName(string name)
         {
@@ -452,105 +471,333 @@ namespace ElnoTra.KDC.SDK
         /// <summary>
         /// The registered hosts: the list as SetBluetoothInformation was given it, without its 4-byte header.
         /// </summary>
-        public byte[] GetBluetoothInformation() { return Device(() => Copy(_bluetoothInformation)); }
+        public byte[] GetBluetoothInformation() { return OnDevice(device => Copy(device.BluetoothInformation)); }
 
         /// <summary>
-        /// The hosts found in range: the stand-in has no radio, so the list is empty.
+        /// The hosts found in range (HostsInRange), as GetBluetoothInformation lists hosts: for each, its address, a status
+        /// byte (0x40: connected), its PIN, prefix and suffix each ended by 0xAA; 0xFE; then each name ended by 0xAA; 0xFE.
         /// </summary>
-        public byte[] DiscoverBluetoothInformation() { return Device(() => new byte[] { 0xFE }); }
+        public byte[] DiscoverBluetoothInformation()
+        {
+            return OnDevice(device =>
+            {
+                List<byte> list = new List<byte>();
+                for (int i = 0; i < HostsInRange.GetLength(0); i++)
+                {
+                    list.AddRange(Encoding.ASCII.GetBytes(HostsInRange[i, 0]));
+                    list.AddRange(new byte[] { 0x00, 0xAA, 0xAA, 0xAA });
+                }
+                list.Add(0xFE);
+                for (int i = 0; i < HostsInRange.GetLength(0); i++)
+                {
+                    list.AddRange(Encoding.UTF8.GetBytes(HostsInRange[i, 1]));
+                    list.Add(0xAA);
+                }
+                list.Add(0xFE);
+                return list.ToArray();
+            });
+        }
 
         /// <summary>
         /// Registers hosts: 0x55 0x55, the length of the rest (high, low byte), then the list, ended by 0xFE 0xFE.
         /// </summary>
         public void SetBluetoothInformation(byte[] data)
         {
-            Device(() =>
+            OnDevice(device =>
             {
                 if (data != null && data.Length > 4 && data[0] == 0x55 && data[1] == 0x55 && (data[2] << 8 | data[3]) == data.Length - 4)
                 {
-                    _bluetoothInformation = data.Skip(4).ToArray();
+                    device.BluetoothInformation = data.Skip(4).ToArray();
                 }
             });
         }
         #endregion
 
+        #region Configuration page
+        private const int CONFIGURATION_SECTOR = 1023;
+        private const int FLASH_SECTOR_SETTINGS = 14;
+        private const int SYSTEM_CONFIGURATION_SETTINGS = 23;
+
+        /// <summary>
+        /// The settings a configuration page carries: every name Keep stores, in this order.
+        /// </summary>
+        private static readonly string[] PageSettings =
+        {
+            "WakeupRequired", "SleepTimeout", "BeeperVolume", "MFiMode", "BeepSound", "AutoErase",
+            "MenuBarcodeState", "USBMode", "MultiLanguage", "HibernationTimeout", "DataProcessMode",
+            "DataFormat", "DataPrefix", "DataSuffix", "AIMIDSetting", "DataTerminator", "DuplicateCheck",
+            "PartialDataStartPosition", "PartialDataLength", "PartialDataAction", "AgeVerify", "ScanTimeout",
+            "MinimumBarcodeLength", "AutoTrigger", "AutoTriggerRereadDelay", "ScanIfConnected",
+            "ScanCentering", "SecurityLevel", "BarcodeOption", "Symbology", "MSRDataType", "MSRTrackSelection",
+            "MSRErrorBeep", "MSRDataEncryption", "AESKeyLength", "AESKey", "MSRCardType", "MSRTrackSeparator",
+            "MSRStartEndSentinel", "PartialDataMSRStartPosition", "PartialDataMSRLength",
+            "PartialDataMSRAction", "NFCPower", "NFCDataFormat", "NFCUIDOnly", "BluetoothPower",
+            "BluetoothAutoConnect", "BluetoothAutoReConnect", "BluetoothAutoPowerOn",
+            "BluetoothAutoPowerOnDelay", "BluetoothAutoPowerOff", "BluetoothBeepWarning",
+            "BluetoothAutoPowerOffTimeout", "BluetoothPowerOffMessage", "BluetoothProfile", "BluetoothPinCode",
+            "BluetoothWakeupNull", "BluetoothToggle", "BluetoothDisconnectButton", "BluetoothAutoPairing",
+            "HIDAutoLockTime", "HIDKeyboardLayout", "HIDInitialDelay", "HIDInterCharacterDelay",
+            "HIDControlCharacter", "BluetoothName", "UHFPower", "UHFPowerLevelEx", "UHFPowerLevel",
+            "UHFDataFormat", "UHFReadMode", "UHFDataType", "UHFRegion", "UHFSmartHopping", "UHFDuplicateCheck",
+            "UHFStopActiveRead", "UHFStoreData", "UHFCharging", "UHFBurstMode", "UHFKeyEvent",
+            "UHFReadTagMode", "UHFReadingTimeout", "UHFBeepCount", "SDFindingRange", "SDFindingSecurity",
+            "SDFindingCustomKeyData", "SDFindingHostAlert", "SDFindingBeep", "SDFindingVibrator",
+            "SDFindingStore"
+        };
+
+        private enum PageTag { None, False, True, Number, Text, Bytes, Symbologies, BarcodeOptions }
+
+        /// <summary>
+        /// A configuration page: its signature 0x12346587 in bytes 3, 2, 0, 1, the serial number at serialOffset, and
+        /// from settingsOffset the settings: a tag a setting of PageSettings, two to a byte (low nibble first; None for
+        /// a setting at its initial value), then the value of each setting that has one, in the same order (a number
+        /// 7 bits a byte, low first; a text or bytes after their length; a set of symbologies or barcode options as a
+        /// 64-bit mask). Settings that don't fit the page throw.
+        /// </summary>
+        private static byte[] CreatePage(Device device, int size, int serialOffset, int settingsOffset)
+        {
+            byte[] page = new byte[size];
+            page[0] = 0x65;
+            page[1] = 0x87;
+            page[2] = 0x34;
+            page[3] = 0x12;
+            Encoding.ASCII.GetBytes(device.SerialNumber).CopyTo(page, serialOffset);
+
+            int tagsSize = (PageSettings.Length + 1) / 2;
+            using (BinaryWriter writer = new BinaryWriter(new MemoryStream(page, settingsOffset + tagsSize, size - settingsOffset - tagsSize)))
+            {
+                for (int i = 0; i < PageSettings.Length; i++)
+                {
+                    object value;
+                    PageTag tag = device.Settings.TryGetValue(PageSettings[i], out value) ? WriteSetting(writer, value) : PageTag.None;
+                    page[settingsOffset + i / 2] |= (byte)((int)tag << (i % 2 * 4));
+                }
+            }
+            return page;
+        }
+
+        private static PageTag WriteSetting(BinaryWriter writer, object value)
+        {
+            if (value is bool)
+            {
+                return (bool)value ? PageTag.True : PageTag.False;
+            }
+            if (value is string)
+            {
+                writer.Write((string)value);
+                return PageTag.Text;
+            }
+            if (value is byte[])
+            {
+                writer.Write((byte)((byte[])value).Length);
+                writer.Write((byte[])value);
+                return PageTag.Bytes;
+            }
+            if (value is KDCSymbology)
+            {
+                writer.Write(Mask<Symbology>(((KDCSymbology)value).GetSelectedSymbology().Contains));
+                return PageTag.Symbologies;
+            }
+            if (value is KDCBarcodeOption)
+            {
+                writer.Write(Mask<BarcodeOptions>(((KDCBarcodeOption)value).isEnabled));
+                return PageTag.BarcodeOptions;
+            }
+            uint number = (uint)Convert.ToInt32(value);
+            for (; number >= 0x80; number >>= 7)
+            {
+                writer.Write((byte)(number | 0x80));
+            }
+            writer.Write((byte)number);
+            return PageTag.Number;
+        }
+
+        /// <summary>
+        /// Sets the settings back from a page of CreatePage; a page that can't be read changes nothing.
+        /// </summary>
+        private static void ReadPage(Device device, byte[] page, int settingsOffset)
+        {
+            if (page[0] != 0x65 || page[1] != 0x87 || page[2] != 0x34 || page[3] != 0x12)
+            {
+                return;
+            }
+
+            Dictionary<string, object> settings = new Dictionary<string, object>();
+            int tagsSize = (PageSettings.Length + 1) / 2;
+            using (BinaryReader reader = new BinaryReader(new MemoryStream(page, settingsOffset + tagsSize, page.Length - settingsOffset - tagsSize)))
+            {
+                try
+                {
+                    for (int i = 0; i < PageSettings.Length; i++)
+                    {
+                        PageTag tag = (PageTag)(page[settingsOffset + i / 2] >> (i % 2 * 4) & 0x0F);
+                        if (tag != PageTag.None)
+                        {
+                            settings[PageSettings[i]] = ReadSetting(reader, tag);
+                        }
+                    }
+                }
+                catch (Exception e) when (e is EndOfStreamException || e is InvalidDataException)
+                {
+                    return;
+                }
+            }
+
+            device.Settings.Clear();
+            foreach (KeyValuePair<string, object> setting in settings)
+            {
+                device.Settings[setting.Key] = setting.Value;
+            }
+        }
+
+        private static object ReadSetting(BinaryReader reader, PageTag tag)
+        {
+            switch (tag)
+            {
+                case PageTag.False:
+                case PageTag.True:
+                    return tag == PageTag.True;
+                case PageTag.Text:
+                    return reader.ReadString();
+                case PageTag.Bytes:
+                    return reader.ReadBytes(reader.ReadByte());
+                case PageTag.Symbologies:
+                    KDCSymbology symbology = new KDCSymbology();
+                    Unmask<Symbology>(reader.ReadUInt64(), symbology.Enable);
+                    return symbology;
+                case PageTag.BarcodeOptions:
+                    KDCBarcodeOption option = new KDCBarcodeOption();
+                    Unmask<BarcodeOptions>(reader.ReadUInt64(), option.Enable);
+                    return option;
+                case PageTag.Number:
+                    uint number = 0;
+                    byte part;
+                    int shift = 0;
+                    do
+                    {
+                        part = reader.ReadByte();
+                        number |= (uint)(part & 0x7F) << shift;
+                        shift += 7;
+                    } while ((part & 0x80) != 0);
+                    return (int)number;
+                default:
+                    throw new InvalidDataException("Not a setting tag: " + tag);
+            }
+        }
+
+        private static ulong Mask<TEnum>(Func<TEnum, bool> isSet)
+        {
+            return Enum.GetValues(typeof(TEnum)).Cast<TEnum>().Where(isSet).Aggregate(0UL, (mask, each) => mask | 1UL << Convert.ToInt32(each));
+        }
+
+        private static void Unmask<TEnum>(ulong mask, Action<TEnum> set)
+        {
+            foreach (TEnum each in Enum.GetValues(typeof(TEnum)).Cast<TEnum>().Where(e => (mask >> Convert.ToInt32(e) & 1) != 0))
+            {
+                set(each);
+            }
+        }
+
+        private static uint Checksum(byte[] page)
+        {
+            uint checksum = 0;
+            for (int i = 12; i < page.Length; i++)
+            {
+                checksum += page[i];
+            }
+            return checksum;
+        }
+        #endregion
+
         #region Configuration, bitmaps, application program and database
-        public byte[] GetSystemConfiguration() { return Device(() => Copy(_systemConfiguration)); }
+        public byte[] GetSystemConfiguration()
+        {
+            return OnDevice(device =>
+            {
+                byte[] page = CreatePage(device, SYSTEM_CONFIGURATION_SIZE, 12, SYSTEM_CONFIGURATION_SETTINGS);
+                uint checksum = Checksum(page);
+                for (int i = 0; i < 4; i++)
+                {
+                    page[8 + i] = (byte)(checksum >> (24 - 8 * i));
+                }
+                return page;
+            });
+        }
 
         public void SetSystemConfiguration(byte[] data)
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                if (data != null && data.Length == SYSTEM_CONFIGURATION_SIZE)
+                if (data != null && data.Length == SYSTEM_CONFIGURATION_SIZE && (uint)(data[8] << 24 | data[9] << 16 | data[10] << 8 | data[11]) == Checksum(data))
                 {
-                    _systemConfiguration = Copy(data);
+                    ReadPage(device, data, SYSTEM_CONFIGURATION_SETTINGS);
                 }
             });
         }
 
         public byte[] GetFlashDataBySectorNumber(int sector)
         {
-            return Device(() => sector == 1023 ? Copy(_flashSector) : new byte[FLASH_SECTOR_SIZE]);
+            return OnDevice(device => sector == CONFIGURATION_SECTOR ? CreatePage(device, FLASH_SECTOR_SIZE, 4, FLASH_SECTOR_SETTINGS) : new byte[FLASH_SECTOR_SIZE]);
         }
 
         public void SetFlashDataBySectorNumber(byte[] data, int sector)
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                if (sector == 1023 && data != null && data.Length == FLASH_SECTOR_SIZE)
+                if (sector == CONFIGURATION_SECTOR && data != null && data.Length == FLASH_SECTOR_SIZE)
                 {
-                    _flashSector = Copy(data);
+                    ReadPage(device, data, FLASH_SECTOR_SETTINGS);
                 }
             });
         }
 
         public byte[] GetBitmapByIndex(ushort index)
         {
-            return Device(() =>
+            return OnDevice(device =>
             {
                 byte[] bitmap;
-                return _bitmaps.TryGetValue(index, out bitmap) ? Copy(bitmap) : null;
+                return device.Bitmaps.TryGetValue(index, out bitmap) ? Copy(bitmap) : null;
             });
         }
 
         public void SetBitmapByIndex(byte[] bitmap, ushort index)
         {
-            Device(() =>
+            OnDevice(device =>
             {
                 if (bitmap != null && index >= 1 && index <= BITMAP_COUNT)
                 {
-                    _bitmaps[index] = Copy(bitmap);
+                    device.Bitmaps[index] = Copy(bitmap);
                 }
             });
         }
 
-        public byte[] GetApplicationData() { return Device(() => Copy(_applicationData)); }
-        public void SetApplicationData(byte[] data) { Device(() => _applicationData = Copy(data)); }
+        public byte[] GetApplicationData() { return OnDevice(device => Copy(device.ApplicationData)); }
+        public void SetApplicationData(byte[] data) { OnDevice(device => device.ApplicationData = Copy(data)); }
 
         public void SetApplicationDatabase(byte[] database)
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                _applicationDatabase = Copy(database);
-                _applicationDatabaseLastRecord = -1;
+                device.ApplicationDatabase = Copy(database);
+                device.ApplicationDatabaseLastRecord = -1;
             });
         }
 
         public void SetApplicationDatabaseEx(byte[] database, int lastRecord)
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                _applicationDatabase = Copy(database);
-                _applicationDatabaseLastRecord = lastRecord;
+                device.ApplicationDatabase = Copy(database);
+                device.ApplicationDatabaseLastRecord = lastRecord;
             });
         }
 
         public void ClearApplicationDatabase()
         {
-            Device(() =>
+            OnDevice(device =>
             {
-                _applicationDatabase = null;
-                _applicationDatabaseLastRecord = -1;
+                device.ApplicationDatabase = null;
+                device.ApplicationDatabaseLastRecord = -1;
             });
         }
         #endregion

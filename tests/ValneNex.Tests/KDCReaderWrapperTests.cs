@@ -9,9 +9,12 @@ namespace ValneNex.Tests
     /// </summary>
     public class KDCReaderWrapperTests
     {
-        private static KDCReaderWrapper Connected()
+        /// <summary>
+        /// A KDC on a port of the test's own, since a port's KDC keeps its state.
+        /// </summary>
+        private static KDCReaderWrapper Connected(string comPort)
         {
-            KDCReaderWrapper wrapper = new KDCReaderWrapper("COM3", new KTSettings { dataDestination = DataDestination.Excel });
+            KDCReaderWrapper wrapper = new KDCReaderWrapper(comPort, new KTSettings { dataDestination = DataDestination.Excel });
             Assert.True(wrapper.Connect());
             return wrapper;
         }
@@ -28,7 +31,7 @@ namespace ValneNex.Tests
         [Fact]
         public void EraseMemoryKeepsTheKDCBusyUntilItIsEmpty()
         {
-            KDCReaderWrapper wrapper = Connected();
+            KDCReaderWrapper wrapper = Connected("COM101");
             Assert.True(wrapper.kdcReader.GetNumberOfStoredBarcode() > 0);
 
             lock (wrapper.kdcReader)
@@ -48,7 +51,7 @@ namespace ValneNex.Tests
         [Fact]
         public void AConnectedKDCIsKnownByWhatItReports()
         {
-            KDCReaderWrapper wrapper = Connected();
+            KDCReaderWrapper wrapper = Connected("COM103");
             Assert.Equal(wrapper.kdcReader.GetKDCModelName() + " " + wrapper.kdcReader.GetSerialNumber(), wrapper.nameANDnumber);
             Assert.Equal("Excel", wrapper.destination);
             Assert.Equal(wrapper.kdcReader.IsModel2D(), wrapper.IsNewTypeByte);
@@ -59,7 +62,7 @@ namespace ValneNex.Tests
         [Fact]
         public void RebootConnectsAgainOnTheSamePort()
         {
-            KDCReaderWrapper wrapper = Connected();
+            KDCReaderWrapper wrapper = Connected("COM105");
             wrapper.kdcReader.ResetKDCDevice();
             Assert.False(wrapper.IsConnected());
 
