@@ -23,6 +23,7 @@ namespace Setup
 
         private void StopKTProcess(string procName)
         {
+            bool procFound = false;
             _procName = procName;
 
             foreach (Process proc in Process.GetProcesses())
@@ -30,6 +31,7 @@ namespace Setup
                 if (proc.ProcessName.Contains(procName) && !proc.ProcessName.Contains(procName + "SMI"))
                 {
                     _ktProcRunning = true;
+                    procFound = true;
                     _exitEventHandled = false;
                     proc.EnableRaisingEvents = true;
                     proc.Exited += new EventHandler(KTProcess_Exited);
@@ -53,7 +55,7 @@ namespace Setup
                     proc.Dispose();
                 }
             }
-            if (true == _ktProcRunning)
+            if (true == procFound)
             {
                 if (true == _exitEventHandled)
                 {
@@ -136,7 +138,7 @@ namespace Setup
                 try
                 {
                     {
-                        RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(uninstallKeyPath);
+                        using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(uninstallKeyPath))
                         if (null != key)
                         {
                             String[] subKeyNames = key.GetSubKeyNames();
@@ -144,7 +146,7 @@ namespace Setup
                             {
                                 if (!string.IsNullOrEmpty(k))
                                 {
-                                    RegistryKey kItem = key.OpenSubKey(k);
+                                    using (RegistryKey kItem = key.OpenSubKey(k))
                                     if (null != kItem)
                                     {
                                         string displayName = Convert.ToString(kItem.GetValue("DisplayName"));
@@ -163,7 +165,7 @@ namespace Setup
                 { }
                 if (string.IsNullOrEmpty(uninstallString))
                 {
-                    RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(uninstallWOW6432NodeKeyPath);
+                    using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(uninstallWOW6432NodeKeyPath))
                     if (null != key)
                     {
                         String[] subKeyNames = key.GetSubKeyNames();
@@ -171,7 +173,7 @@ namespace Setup
                         {
                             if (!string.IsNullOrEmpty(k))
                             {
-                                RegistryKey kItem = key.OpenSubKey(k);
+                                using (RegistryKey kItem = key.OpenSubKey(k))
                                 if (null != kItem)
                                 {
                                     string displayName = Convert.ToString(kItem.GetValue("DisplayName"));
@@ -253,10 +255,8 @@ namespace Setup
             string arg = string.Empty;
             try
             {
-                using (Process currentProcess = Process.GetCurrentProcess())
-                {
-                    exePath = System.IO.Path.GetDirectoryName(currentProcess.MainModule.FileName);
-                }
+                // CopyEmbeddedFile extracted the installers to the working directory
+                exePath = Directory.GetCurrentDirectory();
                 arg = "\"" + exePath + "\\" + fileName + "\"";
                 _exitEventHandled = false;
                 using (Process proc = new Process())
@@ -1277,6 +1277,7 @@ namespace Setup
                         if (false == _ktProcRunning || true == _exitEventHandled)
                         {
                             ReadRegistry();
+                            string lastUninstallString = string.Empty;
                             while (true)
                             {
                                 uninstallString = GetUninstallString("ValneNex Plus");
@@ -1284,6 +1285,11 @@ namespace Setup
                                 {
                                     break;
                                 }
+                                if (uninstallString == lastUninstallString)
+                                {
+                                    throw new Exception("\"ValneNex Plus\" is still installed");
+                                }
+                                lastUninstallString = uninstallString;
                                 this.Dispatcher.BeginInvoke(new Action(() =>
                                 {
                                     waitWindow._txtWait.Text = "Uninstalling ValneNex Plus...";
@@ -1401,8 +1407,8 @@ namespace Setup
                                 Thread.Sleep(3000);
                                 StartKTProcess("KTBLEPort.exe", VALNENEX_ROOT_FOLDER + @"\KTBLEPort");
                             }
+                            status = true;
                         }
-                        status = true;
                     }
                     catch
                     { }

@@ -92,6 +92,7 @@ namespace ValneNex
             }
             catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 

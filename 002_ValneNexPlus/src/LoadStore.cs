@@ -179,6 +179,7 @@ namespace ValneNex
 				}
 
 				string keyName = key.Name;
+				key.Close();
 				Func<string, uint> readValue = name => GetUInt32Value(Registry.GetValue(keyName, name, null) as byte[]);
 				Func<string, string> readString = name => Registry.GetValue(keyName, name, string.Empty) as string;
 
@@ -367,6 +368,7 @@ namespace ValneNex
 				}
 
 				string keyName = key.Name;
+				key.Close();
 				Action<string, uint> writeValue = (name, value) => Registry.SetValue(keyName, name, GetByteArray(value));
 				Action<string, string> writeString = (name, value) => Registry.SetValue(keyName, name, value);
 

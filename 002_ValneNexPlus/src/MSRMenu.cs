@@ -280,8 +280,13 @@ namespace ValneNex
                     }));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
             if (_kdcReaderWrapper.kdcReader != null)
             {
@@ -312,7 +317,7 @@ namespace ValneNex
                     int partialDataLengthMSRMenuEntryNew = 0;
                     PartialDataAction partialDataActionMSRMenuEntryNew = PartialDataAction.ERASE;
 
-                    this.Dispatcher.BeginInvoke(new System.Action(() =>
+                    this.Dispatcher.Invoke(new System.Action(() =>
                     {
                         dataFormatMSRMenuEntryNew = (MSRDataType)_comboBoxMSRDataFormat.SelectedIndex;
                         track1MSRMenuEntryNew = (bool)_chkBoxMSRTrack1.IsChecked;
@@ -433,8 +438,12 @@ namespace ValneNex
                     this.Close();
                 }));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
         #endregion

@@ -434,9 +434,10 @@ namespace ValneNex
                     _chkBoxSynchAttachMasterSlave.IsChecked = false;
                 }
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                Close();
             }
         }
 
@@ -598,9 +599,9 @@ namespace ValneNex
                 
                 this.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 

@@ -286,6 +286,10 @@ namespace ValneNex
 
                         _comboBoxSystemLanguage.IsEnabled = _kdcReaderWrapper.IsMultiLanguageSupported;
                         _comboBoxSystemLanguage.SelectedIndex = ((int)_languageSystemMenuEntry < 2) ? (int)_languageSystemMenuEntry : (int)_languageSystemMenuEntry - 1;
+                        if (_languageSystemMenuEntry == MultiLanguage.JAPANESE && !_languageSystemMenuList.Contains("Korean"))
+                        {
+                            _comboBoxSystemLanguage.SelectedIndex--;
+                        }
 
                         _txtSystemHibernationTimeout.IsEnabled = _kdcReaderWrapper.IsHibernationSupported;
                         _txtSystemHibernationTimeout.Text = _hibernationTimeoutSystemMenuEntry.ToString();
@@ -297,6 +301,11 @@ namespace ValneNex
             }
             catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
 
             if (_kdcReaderWrapper != null && _kdcReaderWrapper.kdcReader != null)
@@ -325,7 +334,7 @@ namespace ValneNex
                     var downloadMessageConfirmed = false;
 
                     ProgressWindow progWnd = (ProgressWindow)obj;
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.Invoke(new Action(() =>
                     {
                         int.TryParse(_txtSystemSleepTimeout.Text, out sleepTimeoutSystemMenuEntryNew);
                         beepVolumeSystemMenuEntryNew = (Volume)_comboBoxSystemBeepVolume.SelectedIndex;
@@ -356,6 +365,12 @@ namespace ValneNex
                             {
                                 var lang = languageSystemMenuEntryNew;
                                 languageSystemMenuEntryNew = ++lang;
+                            }
+
+                            // The list leaves Korean out on a Japanese KDC180
+                            if (languageSystemMenuEntryNew == MultiLanguage.KOREAN && !_languageSystemMenuList.Contains("Korean"))
+                            {
+                                languageSystemMenuEntryNew = MultiLanguage.JAPANESE;
                             }
                         }
 
@@ -520,6 +535,10 @@ namespace ValneNex
             }
             catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 
@@ -623,13 +642,15 @@ namespace ValneNex
 
                 while (curPos < fontSize)
                 {
-                    System.Buffer.BlockCopy(buf, curPos, data, 0, data.Length);
+                    Array.Clear(data, 0, data.Length);
+                    System.Buffer.BlockCopy(buf, curPos, data, 0, Math.Min(data.Length, fontSize - curPos));
                     _kdcReaderWrapper.kdcReader.DownloadFontData(data, (uint)(baseAddr + curPos));
                     curPos += 4096;
                 }
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -737,6 +758,10 @@ namespace ValneNex
                 {
                     progWnd.Done = true;
                     progWnd.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
 
                 worker.RunWorkerAsync();

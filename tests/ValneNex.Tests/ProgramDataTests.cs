@@ -136,6 +136,10 @@ namespace ValneNex.Tests
             Assert.Equal(1, program.SetDBLookup(Encoding.UTF8.GetBytes("A1"), 800));
             Assert.Single(program.inventory.lookupData);
             Assert.Equal(2, program.db.lookupData.Count);
+
+            // A file saved with a byte order mark keys its first record without the mark
+            Assert.Equal(1, program.SetDBLookup(new byte[] { 0xEF, 0xBB, 0xBF }.Concat(Encoding.UTF8.GetBytes("A1")).ToArray(), 800));
+            Assert.Equal("A1", program.inventory.lookupData[0][0]);
         }
 
         [Fact]

@@ -372,7 +372,7 @@ namespace ValneNex.ApplicationProgram
         /// </summary>
         public int SetDBLookup(byte[] file, int maxRecord)
         {
-            string[] lines = Encoding.UTF8.GetString(file ?? new byte[0]).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+            string[] lines = Encoding.UTF8.GetString(file ?? new byte[0]).TrimStart('\uFEFF').Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
             List<string[]> records = new List<string[]>();
             foreach (string line in lines)
             {

@@ -144,8 +144,12 @@ namespace ValneNex
                     } while(waiting == true && timeout >= 0);
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 
@@ -244,7 +248,6 @@ namespace ValneNex
                     MessageBox.Show("No KDC(s) connected", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else
-                if(_anyKDCSelected == false)
                 {
                     MessageBox.Show("No KDC is selected for erasing", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }

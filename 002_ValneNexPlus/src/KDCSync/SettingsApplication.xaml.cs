@@ -128,6 +128,10 @@ namespace ValneNex
                 {
                     window.Done = true;
                     window.Close();
+                    if(workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
                 worker.RunWorkerAsync();
             };
@@ -291,6 +295,11 @@ namespace ValneNex
                     }
                     catch(Exception)
                     {
+                        string caption = (string)Application.Current.TryFindResource("warning");
+                        string message = (string)Application.Current.TryFindResource("import_file_exception");
+                        this.Dispatcher.Invoke(new System.Action(() => {
+                            MessageBox.Show(this, message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }));
                     }
                 }
                 Thread.Sleep(1000);
@@ -417,8 +426,11 @@ namespace ValneNex
                                 string title = (string)Application.Current.TryFindResource("warning");
                                 string caption = (string)Application.Current.TryFindResource("different_app_mode_selected");
                                 string message = string.Format(caption, AppProgram.appMode.GetName());
-                                AppProgram.Reset();
                                 result = MessageBox.Show(this, message, title, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+                                if(result == MessageBoxResult.Yes)
+                                {
+                                    AppProgram.Reset();
+                                }
                             }
                         }
                         break;

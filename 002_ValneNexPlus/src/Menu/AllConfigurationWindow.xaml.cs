@@ -72,6 +72,7 @@ namespace ValneNex.Menu
             if (readerWrapper.IsBusy)
             {
                 // Device is busy.
+                readerWrapper = null;
                 ShowWarningMessageBox("error_device_busy");
                 return;
             }
@@ -114,7 +115,7 @@ namespace ValneNex.Menu
             string waitText = (string)Application.Current.TryFindResource("wait_import_configuration");
             ShowProgressWithAction(waitText, (window) =>
             {
-                var kdcReader = readerWrapper.kdcReader;
+                var kdcReader = readerWrapper?.kdcReader;
                 if (kdcReader != null && kdcReader.IsConnected())
                 {
                     using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
@@ -203,6 +204,10 @@ namespace ValneNex.Menu
                         }
                     }
                 }
+                else
+                {
+                    ShowWarningMessageBox("no_kdc_selected");
+                }
             });
         }
 
@@ -217,7 +222,7 @@ namespace ValneNex.Menu
             string waitText = (string)Application.Current.TryFindResource("wait_export_configuration");
             ShowProgressWithAction(waitText, window =>
             {
-                var kdcReader = readerWrapper.kdcReader;
+                var kdcReader = readerWrapper?.kdcReader;
                 if (kdcReader != null && kdcReader.IsConnected())
                 {
                     using (FileStream fs = new FileStream(path, FileMode.Create))
@@ -257,12 +262,20 @@ namespace ValneNex.Menu
                                     Thread.Sleep(100);
                                 }
                             }
+                            else
+                            {
+                                ShowWarningMessageBox("export_configuration_fail");
+                            }
                         }
                         catch (Exception e)
                         {
                             ShowWarningMessageBox("export_configuration_fail");
                         }
                     }
+                }
+                else
+                {
+                    ShowWarningMessageBox("no_kdc_selected");
                 }
             });
         }
@@ -383,6 +396,10 @@ namespace ValneNex.Menu
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
                 worker.RunWorkerAsync();
             };

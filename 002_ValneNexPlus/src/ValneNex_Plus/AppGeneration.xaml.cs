@@ -114,7 +114,11 @@ namespace ValneNex
 
                 Thread.Sleep(1000);
             }
-            catch (Exception ) { }
+            catch (Exception ex)
+            {
+                ((ProgressWindow)obj).Text = ex.Message;
+                Thread.Sleep(1000);
+            }
         }
 
         private void DownloadAppProgram()
@@ -249,8 +253,14 @@ namespace ValneNex
                             }
                         }
                     }
-                    catch ( Exception ) 
+                    catch ( Exception )
                     {
+                        string caption = (string)Application.Current.TryFindResource("warning");
+                        string message = (string)Application.Current.TryFindResource("import_file_exception");
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            MessageBox.Show(this, message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }));
                     }
                 }
                 Thread.Sleep(1000);
@@ -365,6 +375,10 @@ namespace ValneNex
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
 
                 bw.RunWorkerAsync();

@@ -122,7 +122,11 @@ namespace ValneNex
                         _chkBoxSDEnableAppBeep.IsChecked = _sdAppBeep;
 					}));
 				}
-			} catch (Exception) {
+			} catch (Exception ex) {
+				Dispatcher.BeginInvoke((Action) (() => {
+					MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+					Close();
+				}));
 			}
 
             if (_kdcReaderWrapper.kdcReader != null) {
@@ -143,7 +147,7 @@ namespace ValneNex
 					bool sdAppBeepNew = false;
 					bool readingDone = false;
 
-					Dispatcher.BeginInvoke((Action) (() => {
+					Dispatcher.Invoke((Action) (() => {
 						sdFindingRangeNew            = (SDFindingRange)    _comboBoxSDDistanceRange.SelectedIndex;
 						sdFindingSecurityNew         = (SDFindingSecurity) _comboBoxSDSecurityKeyType.SelectedIndex;
 						sdCustomSecurityKeyNew       = _txtSDCustomSecurityKey.Text;
@@ -202,7 +206,10 @@ namespace ValneNex
 					Close();
 				}));
 				
-			} catch (Exception) {
+			} catch (Exception ex) {
+				Dispatcher.BeginInvoke((Action) (() => {
+					MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				}));
 			}
 		}
 

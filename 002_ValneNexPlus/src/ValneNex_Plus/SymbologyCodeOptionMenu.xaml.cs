@@ -364,11 +364,16 @@ namespace ValneNex
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
 #if DEBUG
                 System.Diagnostics.Debug.WriteLine("Exception ValneNex (SymbologyCodeOptionMenu) (" + "Get Symbology Code Option Menu" + ")");
 #endif
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
 
             // Reset Wakeup Required
@@ -389,7 +394,7 @@ namespace ValneNex
                     bool readingDone = false;
 
                     // Get Symbology Code Option Menu Panel
-                    Dispatcher.BeginInvoke(new System.Action(() =>
+                    Dispatcher.Invoke(new System.Action(() =>
                     {
                         if (_kdcReaderWrapper.IsNewTypeByte == true)
                         {
@@ -1155,11 +1160,15 @@ namespace ValneNex
 
                 }), null);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
 #if DEBUG
                 System.Diagnostics.Debug.WriteLine("Exception ValneNex (SymbologyCodeOptionMenu) (" + "Set Symbology Code Option Menu" + ")");
 #endif
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 

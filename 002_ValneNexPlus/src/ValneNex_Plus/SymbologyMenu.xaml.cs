@@ -73,6 +73,9 @@ namespace ValneNex
                         if (_kdcReaderWrapper.IsNewTypeByte == false)
                             isPDF417Enabled = _kdcReaderWrapper.kdcReader.IsPDF417Enabled();
 
+                        // Read here, not on the UI thread, where a reader error would escape the catch below
+                        MRZMode mrzMode = _kdcReaderWrapper.IsNewTypeByte ? _kdcReaderWrapper.kdcReader.GetMRZMode() : default(MRZMode);
+
                         {
                             this.Dispatcher.BeginInvoke((Action)(() =>
                             {
@@ -83,8 +86,6 @@ namespace ValneNex
 
                                 if (_kdcReaderWrapper.IsNewTypeByte)
                                 {
-                                    MRZMode mrzMode = _kdcReaderWrapper.kdcReader.GetMRZMode();
-
                                     _gridSetBarcodeMenu.IsEnabled = false;
                                     _gridSetBarcodeMenu.Visibility = Visibility.Collapsed;
                                     _gridSetBarcodeMenuHHP.IsEnabled = true;
@@ -112,8 +113,13 @@ namespace ValneNex
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
         }
 
@@ -131,7 +137,7 @@ namespace ValneNex
                         Boolean readingDone = false;
                         KDCSymbology kdcSymbology = null;
 
-                        this.Dispatcher.BeginInvoke((Action)(() =>
+                        this.Dispatcher.Invoke((Action)(() =>
                         {
                             CheckBox cb = null;
                             RadioButton rb = null;
@@ -321,9 +327,12 @@ namespace ValneNex
                     Close();
                 }));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 
@@ -338,7 +347,7 @@ namespace ValneNex
                         Boolean readingDone = false;
                         KDCSymbology kdcSymbology = null;
 
-                        this.Dispatcher.BeginInvoke((Action)(() =>
+                        this.Dispatcher.Invoke((Action)(() =>
                         {
                             CheckBox cb = null;
                             Boolean found = false;
@@ -412,8 +421,12 @@ namespace ValneNex
                     Close();
                 }));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 

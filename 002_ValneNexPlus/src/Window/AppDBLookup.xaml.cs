@@ -282,6 +282,12 @@ namespace ValneNex
                     }
                     catch (Exception)
                     {
+                        string caption = (string)Application.Current.TryFindResource("warning");
+                        string message = (string)Application.Current.TryFindResource("import_file_exception");
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            MessageBox.Show(this, message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }));
                     }
                 }
 
@@ -408,6 +414,10 @@ namespace ValneNex
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)System.Windows.Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
 
                 progressWorker.RunWorkerAsync();
@@ -487,7 +497,7 @@ namespace ValneNex
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return new NotImplementedException();
+            throw new NotImplementedException();
         }
     }
 
@@ -500,7 +510,7 @@ namespace ValneNex
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return new NotImplementedException();
+            return !((bool)value);
         }
     }
 }

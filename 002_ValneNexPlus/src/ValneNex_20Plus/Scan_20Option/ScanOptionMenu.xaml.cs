@@ -237,7 +237,11 @@ namespace ValneNex
             }
             catch (Exception e)
             {
-
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, e.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
 
             if (this._kdcReaderWrapper.kdcReader != null)
@@ -264,7 +268,7 @@ namespace ValneNex
                     RereadDelay reReadDelay = RereadDelay.CONTINUOUS;
                     bool scanIfConnectedEntry = false;
 
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.Invoke(new Action(() =>
                     {
                         scanAngle = _comboBoxScanAngle.SelectedIndex;
                         scanFilter = _comboBoxScanFilter.SelectedIndex;
@@ -344,7 +348,10 @@ namespace ValneNex
             }
             catch (Exception e)
             {
-
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, e.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 
@@ -362,7 +369,7 @@ namespace ValneNex
                     bool scanIfConnectedEntry = false;
                     bool scanCenteringEntry = false;
 
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.Invoke(new Action(() =>
                     {
                         int.TryParse(_txtScanReadingTimeoutHHP.Text, out readingTimeout);
                         int.TryParse(_txtScanMinLengthHHP.Text, out minLength);
@@ -414,7 +421,10 @@ namespace ValneNex
             }
             catch (Exception e)
             {
-
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, e.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 

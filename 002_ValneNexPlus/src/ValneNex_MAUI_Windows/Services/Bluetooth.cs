@@ -745,12 +745,14 @@ namespace ElnoTra.Utility
 
                                             if (!SetupDiGetDeviceInstanceId(hDeviceInfoSet, ref DeviceInfoData, ptrFriendlyName, propertyRequiredBytes, out propertyRequiredBytes))
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
                                             errorCode = (uint)Marshal.GetLastWin32Error();
                                             if (propertyRequiredBytes <= 0 || errorCode != ErrorCode.ERROR_SUCCESS)
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
@@ -759,17 +761,20 @@ namespace ElnoTra.Utility
                                             errorCode = (uint)Marshal.GetLastWin32Error();
                                             if (friendlyNameBuffer == null || errorCode != ErrorCode.ERROR_SUCCESS)
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
                                             string deviceInfo = System.Text.Encoding.Default.GetString(friendlyNameBuffer);
                                             if (string.IsNullOrEmpty(deviceInfo) || !deviceInfo.Contains("BTHENUM"))
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
                                             deviceInfo = deviceInfo.ToString().Split('&')[4].Split('_')[0];
                                             btAddress = Convert.ToUInt64(deviceInfo, 16);
+                                            unmangedFriendlyName.Free();
                                             break;
                                         }
                                     }
@@ -867,6 +872,7 @@ namespace ElnoTra.Utility
                                         if (result.Replace("\0", string.Empty).Equals(comPort))
                                         {
                                             friendlyName = name;
+                                            unmangedFriendlyName.Free();
                                             break;
                                         }
                                     }
@@ -1209,12 +1215,14 @@ namespace ElnoTra.Utility
 
                                             if (!SetupDiGetDeviceInstanceId(hDeviceInfoSet, ref DeviceInfoData, ptrFriendlyName, propertyRequiredBytes, out propertyRequiredBytes))
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
                                             errorCode = (uint)Marshal.GetLastWin32Error();
                                             if (propertyRequiredBytes <= 0 || errorCode != ErrorCode.ERROR_SUCCESS)
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
@@ -1223,11 +1231,13 @@ namespace ElnoTra.Utility
                                             errorCode = (uint)Marshal.GetLastWin32Error();
                                             if (friendlyNameBuffer == null || errorCode != ErrorCode.ERROR_SUCCESS)
                                             {
+                                                unmangedFriendlyName.Free();
                                                 break;
                                             }
 
                                             deviceInstanceID = System.Text.Encoding.Default.GetString(friendlyNameBuffer);
 
+                                            unmangedFriendlyName.Free();
                                             break;
                                         }
                                     }
@@ -1271,8 +1281,10 @@ namespace ElnoTra.Utility
                     BluetoothFindRadioClose(hFind);
                     if (errorCode == ErrorCode.ERROR_SUCCESS)
                     {
-                        radioFound = true;
+                        // Found, and turned on: an off radio is not connectable
+                        radioFound = BluetoothIsConnectable(hRadio);
                     }
+                    CloseHandle(hRadio);
                 }
             }
             catch (System.IO.IOException ioEx)
@@ -1342,6 +1354,10 @@ namespace ElnoTra.Utility
                         }
 
                         szTarget = Marshal.PtrToStringAuto(buffer).ToLowerInvariant();
+                        if (!szTarget.Contains("kdc") && !szTarget.Contains("k500"))
+                        {
+                            continue;
+                        }
                         bDeviceFound = true;
                         result = true;
                         break;

@@ -92,6 +92,7 @@ namespace ValneNex.Menu
 
             if (this.readerWrapper.IsBusy)
             {
+                this.readerWrapper = null;
                 this.ShowWarningMessageBox("error_device_busy");
                 return;
             }            
@@ -444,6 +445,10 @@ namespace ValneNex.Menu
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
                 worker.RunWorkerAsync();
             };

@@ -436,6 +436,10 @@ namespace ValneNex.Menu
                 {
                     window.Done = true;
                     window.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
 
                 worker.RunWorkerAsync();

@@ -116,6 +116,7 @@ namespace ValneNex.Menu
 
             if (readerWrapper.IsBusy == true)
             {
+                readerWrapper = null;
                 ShowWarningMessageBox("error_device_busy");
                 return;
             }
@@ -159,11 +160,12 @@ namespace ValneNex.Menu
 
                         // buffer에 data 복사
 
-                        nPages = entry.Data.Length / FONT_PAGE_SIZE;
+                        nPages = (entry.Data.Length + FONT_PAGE_SIZE - 1) / FONT_PAGE_SIZE;
 
                         for (int i = 0; i < nPages; i++)
                         {
-                            Array.Copy(entry.Data, i * FONT_PAGE_SIZE, buffer, 0, buffer.Length);
+                            Array.Clear(buffer, 0, buffer.Length);
+                            Array.Copy(entry.Data, i * FONT_PAGE_SIZE, buffer, 0, Math.Min(buffer.Length, entry.Data.Length - i * FONT_PAGE_SIZE));
 
                             sdk.DownloadFontData(buffer, (uint)(entry.Start - toffset + (i * FONT_PAGE_SIZE)));
                         }
@@ -214,6 +216,10 @@ namespace ValneNex.Menu
                 {
                     window.Done = true;
                     window.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
 
                 worker.RunWorkerAsync();

@@ -331,6 +331,12 @@ namespace ValneNex
                     }
                     catch (Exception)
                     {
+                        string caption = (string)Application.Current.TryFindResource("warning");
+                        string message = (string)Application.Current.TryFindResource("import_file_exception");
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            MessageBox.Show(this, message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }));
                     }
                 }
                 Thread.Sleep(1000);
@@ -440,6 +446,10 @@ namespace ValneNex
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 });
                 worker.RunWorkerAsync();
             });
@@ -467,7 +477,8 @@ namespace ValneNex
         {
             if (AppProgram.inventory.isDBDownloaded == true)
             {
-                ImportDBLookupFile(isUnselectAllow: false);
+                // No database chosen or read: the box is unchecked again
+                AppProgram.inventory.isDBDownloaded = ImportDBLookupFile(isUnselectAllow: false);
             }
         }
 

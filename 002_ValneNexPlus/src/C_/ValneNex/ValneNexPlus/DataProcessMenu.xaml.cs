@@ -238,8 +238,7 @@ namespace ValneNex
                         // UTF8 need to handle special character use for display
                         if (!string.IsNullOrEmpty(prefixStr))
                         {
-                            byte[] byteArray = UTF8Encoding.UTF8.GetBytes(prefixStr);
-                            foreach (byte oneByte in byteArray)
+                            foreach (char oneByte in prefixStr)
                             {
                                 if (oneByte == 0x09)
                                 {
@@ -263,8 +262,7 @@ namespace ValneNex
                                 }
                                 else
                                 {
-                                    byte[] oneByteArray = { oneByte };
-                                    _prefixDataProcessEntry += System.Text.Encoding.UTF8.GetString(oneByteArray);
+                                    _prefixDataProcessEntry += oneByte;
                                 }
                             }
                         }
@@ -273,8 +271,7 @@ namespace ValneNex
 
                         if (!string.IsNullOrEmpty(suffixStr))
                         {
-                            byte[] byteArray = UTF8Encoding.UTF8.GetBytes(suffixStr);
-                            foreach (byte oneByte in byteArray)
+                            foreach (char oneByte in suffixStr)
                             {
                                 if (oneByte == 0x09)
                                 {
@@ -298,8 +295,7 @@ namespace ValneNex
                                 }
                                 else
                                 {
-                                    byte[] oneByteArray = { oneByte };
-                                    _suffixDataProcessEntry += System.Text.Encoding.UTF8.GetString(oneByteArray);
+                                    _suffixDataProcessEntry += oneByte;
                                 }
                             }
                         }
@@ -316,8 +312,13 @@ namespace ValneNex
                     }));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
 
             if (_kdcReaderWrapper.kdcReader != null)
@@ -347,7 +348,7 @@ namespace ValneNex
                     PartialDataAction partialDataActionDataProcessNew = PartialDataAction.ERASE;
                     bool ageVerifyNew = false;
 
-                    this.Dispatcher.BeginInvoke(new System.Action(() =>
+                    this.Dispatcher.Invoke(new System.Action(() =>
                     {
                         dataProcessDataProcessNew = (DataProcess)_comboBoxDataProcessWedgeStore.SelectedIndex;
                         dataFormatDataProcessNew = (DataFormat)_comboBoxDataProcessDataFormat.SelectedIndex;
@@ -397,9 +398,10 @@ namespace ValneNex
 
                             for (int i = 0; i < prefixDataProcessNew.Length; i++)
                             {
-                                pLength++;
+                                pLength += System.Text.Encoding.UTF8.GetByteCount(prefixDataProcessNew.Substring(i, 1));
 
-                                if (prefixDataProcessNew[i] == '\\')
+                                // A backslash escapes t, n, r, e and itself; else it stands for itself
+                                if (prefixDataProcessNew[i] == '\\' && i + 1 < prefixDataProcessNew.Length && "tnre\\".IndexOf(prefixDataProcessNew[i + 1]) >= 0)
                                 {
                                     i++;
                                 }
@@ -410,7 +412,7 @@ namespace ValneNex
                             pLength = 0;
                             for (int i = 0; i < prefixDataProcessNew.Length; i++)
                             {
-                                if (prefixDataProcessNew[i] == '\\')
+                                if (prefixDataProcessNew[i] == '\\' && i + 1 < prefixDataProcessNew.Length && "tnre\\".IndexOf(prefixDataProcessNew[i + 1]) >= 0)
                                 {
                                     i++;
                                     if (prefixDataProcessNew[i] == 't')
@@ -436,7 +438,7 @@ namespace ValneNex
                                 }
                                 else
                                 {
-                                    prefixByteArray[pLength++] = (byte)prefixDataProcessNew[i];
+                                    pLength += System.Text.Encoding.UTF8.GetBytes(prefixDataProcessNew, i, 1, prefixByteArray, pLength);
                                 }
                             }
 
@@ -454,9 +456,10 @@ namespace ValneNex
 
                             for (int i = 0; i < suffixDataProcessNew.Length; i++)
                             {
-                                pLength++;
+                                pLength += System.Text.Encoding.UTF8.GetByteCount(suffixDataProcessNew.Substring(i, 1));
 
-                                if (suffixDataProcessNew[i] == '\\')
+                                // A backslash escapes t, n, r, e and itself; else it stands for itself
+                                if (suffixDataProcessNew[i] == '\\' && i + 1 < suffixDataProcessNew.Length && "tnre\\".IndexOf(suffixDataProcessNew[i + 1]) >= 0)
                                 {
                                     i++;
                                 }
@@ -467,7 +470,7 @@ namespace ValneNex
                             pLength = 0;
                             for (int i = 0; i < suffixDataProcessNew.Length; i++)
                             {
-                                if (suffixDataProcessNew[i] == '\\')
+                                if (suffixDataProcessNew[i] == '\\' && i + 1 < suffixDataProcessNew.Length && "tnre\\".IndexOf(suffixDataProcessNew[i + 1]) >= 0)
                                 {
                                     i++;
                                     if (suffixDataProcessNew[i] == 't')
@@ -493,7 +496,7 @@ namespace ValneNex
                                 }
                                 else
                                 {
-                                    suffixByteArray[pLength++] = (byte)suffixDataProcessNew[i];
+                                    pLength += System.Text.Encoding.UTF8.GetBytes(suffixDataProcessNew, i, 1, suffixByteArray, pLength);
                                 }
                             }
 
@@ -544,8 +547,12 @@ namespace ValneNex
                     this.Close();
                 }));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 

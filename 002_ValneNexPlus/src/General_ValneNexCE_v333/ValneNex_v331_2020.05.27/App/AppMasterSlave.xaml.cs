@@ -185,7 +185,12 @@ namespace ValneNex
                         }
                         catch (Exception ex)
                         {
-
+                            string caption = (string)Application.Current.TryFindResource("warning");
+                            string message = (string)Application.Current.TryFindResource("import_file_exception");
+                            this.Dispatcher.Invoke(new Action(() =>
+                            {
+                                MessageBox.Show(this, message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            }));
                         }
                     }
                     Thread.Sleep((int)1000);
@@ -333,6 +338,10 @@ namespace ValneNex
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
                 worker.RunWorkerAsync();
             };

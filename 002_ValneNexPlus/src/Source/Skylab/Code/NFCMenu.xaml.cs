@@ -123,8 +123,13 @@ namespace ValneNex
                     }));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
             }
 
             if (_kdcReaderWrapper.kdcReader != null)
@@ -146,7 +151,7 @@ namespace ValneNex
                     NFCDataFormat dataFormatNFCMenuEntryNew = NFCDataFormat.NDEF_PAYLOAD_PACKET;
 
                     // Get all parameters for updating
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.Invoke(new Action(() =>
                     {
                         powerNFCMenuEntryNew = _chkBoxNFCPower.IsChecked.Value;
                         dataFormatNFCMenuEntryNew = (NFCDataFormat)_comboBoxNFCDataFormat.SelectedIndex;
@@ -198,8 +203,12 @@ namespace ValneNex
                     Close();
                 }));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
             }
         }
 

@@ -185,7 +185,15 @@ namespace ValneNex
                             }
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        string caption = (string)Application.Current.TryFindResource("warning");
+                        string message = (string)Application.Current.TryFindResource("import_file_exception");
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            MessageBox.Show(this, message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }));
+                    }
                 }
 
                 Thread.Sleep(1000);
@@ -307,6 +315,10 @@ namespace ValneNex
                 {
                     pw.Done = true;
                     pw.Close();
+                    if (workerArgs.Error != null)
+                    {
+                        MessageBox.Show(this, workerArgs.Error.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 };
 
                 worker.RunWorkerAsync();

@@ -417,7 +417,13 @@ namespace ValneNex
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
+            }
             if (_kdcReaderWrapper.kdcReader != null)
             {
                 _kdcReaderWrapper.kdcReader.IsWakeupRequired = true;
@@ -449,7 +455,7 @@ namespace ValneNex
                     UHFReadTagMode readTagModeUHFMenuEntryNew = UHFReadTagMode.SINGLE;
                     int readingTimeoutUHFMenuEntryNew = 0;
                     int rfidBeepCountUHFMenuEntryNew = 0;
-                    this.Dispatcher.BeginInvoke((Action)(() =>
+                    this.Dispatcher.Invoke((Action)(() =>
                     {
                     // Power
                     powerUHFMenuEntryNew = this._chkBoxUHFPower.IsChecked == true ? true : false;
@@ -629,7 +635,12 @@ namespace ValneNex
                 }), new object[] { });
             }
             catch (Exception ex)
-            {}
+            {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
+            }
         }
         #endregion
 

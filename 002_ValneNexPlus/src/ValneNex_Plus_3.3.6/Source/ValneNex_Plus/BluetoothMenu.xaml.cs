@@ -286,7 +286,7 @@ namespace ValneNex
                         {
                             if (('1' < this._fwVerBTMenu[1]) ||
                                 ('2' < this._fwVerBTMenu[3]) ||
-                                ('L' < this._fwVerBTMenu[5]))
+                                (this._fwVerBTMenu.Length > 5 && 'L' < this._fwVerBTMenu[5]))
                             {
                                 // v1.2L, v1.3, v1.x
                                 isSupportAutoSPP = true;
@@ -465,7 +465,14 @@ namespace ValneNex
                     }));
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Close();
+                }));
+            }
 
             if (this._kdcReaderWrapper.kdcReader != null)
             {
@@ -504,7 +511,7 @@ namespace ValneNex
                     int hidCharDelay = 0;
                     HIDControlCharacter hidCtrlChar = HIDControlCharacter.DISABLE;
 
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.Invoke(new Action(() =>
                     {
                         power = this._chkBoxBluetoothPower.IsChecked.Value;
                         autoConnect = this._chkBoxBluetoothAutoConnect.IsChecked.Value;
@@ -691,7 +698,13 @@ namespace ValneNex
                     this.Close();
                 }));
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, ex.Message, (string)Application.Current.TryFindResource("warning"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
+            }
         }
 
         private void ShowProgressWithAction(string text, Action<ProgressWindow> action)
