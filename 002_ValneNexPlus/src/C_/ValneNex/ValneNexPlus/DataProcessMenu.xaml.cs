@@ -327,6 +327,14 @@ namespace ValneNex
             }
         }
 
+        /// <summary>
+        /// A backslash escapes t, n, r, e and itself; else, and at the end of the text, it stands for itself.
+        /// </summary>
+        private static bool IsEscapeAt(string text, int index)
+        {
+            return text[index] == '\\' && index + 1 < text.Length && "tnre\\".IndexOf(text[index + 1]) >= 0;
+        }
+
         private void SetDataProcessMenu()
         {
             try
@@ -400,8 +408,7 @@ namespace ValneNex
                             {
                                 pLength += System.Text.Encoding.UTF8.GetByteCount(prefixDataProcessNew.Substring(i, 1));
 
-                                // A backslash escapes t, n, r, e and itself; else it stands for itself
-                                if (prefixDataProcessNew[i] == '\\' && i + 1 < prefixDataProcessNew.Length && "tnre\\".IndexOf(prefixDataProcessNew[i + 1]) >= 0)
+                                if (IsEscapeAt(prefixDataProcessNew, i))
                                 {
                                     i++;
                                 }
@@ -412,7 +419,7 @@ namespace ValneNex
                             pLength = 0;
                             for (int i = 0; i < prefixDataProcessNew.Length; i++)
                             {
-                                if (prefixDataProcessNew[i] == '\\' && i + 1 < prefixDataProcessNew.Length && "tnre\\".IndexOf(prefixDataProcessNew[i + 1]) >= 0)
+                                if (IsEscapeAt(prefixDataProcessNew, i))
                                 {
                                     i++;
                                     if (prefixDataProcessNew[i] == 't')
@@ -458,8 +465,7 @@ namespace ValneNex
                             {
                                 pLength += System.Text.Encoding.UTF8.GetByteCount(suffixDataProcessNew.Substring(i, 1));
 
-                                // A backslash escapes t, n, r, e and itself; else it stands for itself
-                                if (suffixDataProcessNew[i] == '\\' && i + 1 < suffixDataProcessNew.Length && "tnre\\".IndexOf(suffixDataProcessNew[i + 1]) >= 0)
+                                if (IsEscapeAt(suffixDataProcessNew, i))
                                 {
                                     i++;
                                 }
@@ -470,7 +476,7 @@ namespace ValneNex
                             pLength = 0;
                             for (int i = 0; i < suffixDataProcessNew.Length; i++)
                             {
-                                if (suffixDataProcessNew[i] == '\\' && i + 1 < suffixDataProcessNew.Length && "tnre\\".IndexOf(suffixDataProcessNew[i + 1]) >= 0)
+                                if (IsEscapeAt(suffixDataProcessNew, i))
                                 {
                                     i++;
                                     if (suffixDataProcessNew[i] == 't')
