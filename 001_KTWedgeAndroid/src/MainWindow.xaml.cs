@@ -586,23 +586,23 @@ namespace Setup
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Application Settings", null)as byte[];
                 uint applicationSettings = GetUInt32Value(data);
-                _ktSettings.applicationSettings.attachQty = (applicationSettings & 0x00000001) != 0;                // "APPLICATIONSETTINGS_ATTACH_QTY
-                _ktSettings.applicationSettings.syncNonCompliantData = (applicationSettings & 0x00000002) != 0;     // "APPLICATIONSETTINGS_SYNC_NONCOMPLIANT_DATA");
-                _ktSettings.applicationSettings.combineStepData = (applicationSettings & 0x00000004) != 0;          // "APPLICATIONSETTINGS_COMBINE_STEP_DATA");
-                _ktSettings.applicationSettings.syncNormalData = !((applicationSettings & 0x00000008) != 0);        // "APPLICATIONSETTINGS_SYNC_NORMAL_DATA)");
-                _ktSettings.applicationSettings.syncApplicationData = !((applicationSettings & 0x00000010) != 0);   // "APPLICATIONSETTINGS_SYNC_APPLICATION_DATA");
-                _ktSettings.applicationSettings.attachZeroQty = (applicationSettings & 0x00000020) != 0;            // "APPLICATIONSETTINGS_ATTACH_ZERO_QTY");
-                _ktSettings.applicationSettings.syncZeroQty = (applicationSettings & 0x00000040) != 0;              // "APPLICATIONSETTINGS_SYNC_ZERO_QTY");
-                _ktSettings.applicationSettings.appendDataToFile = (applicationSettings & 0x00000080) != 0;         // "APPLICATIONSETTINGS_APPEND_DATA_TO_FILE");
-                _ktSettings.applicationSettings.separateDateTime = (applicationSettings & 0x00000100) != 0;         // "APPLICATIONSETTINGS_SEPARATE_DATE_TIME");
-                _ktSettings.applicationSettings.inventSyncField_1 = (applicationSettings & 0x00000200) != 0;        // "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_1");
-                _ktSettings.applicationSettings.inventSyncField_2 = (applicationSettings & 0x00000400) != 0;        // "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_2");
-                _ktSettings.applicationSettings.inventSyncField_3 = (applicationSettings & 0x00000800) != 0;        // "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_3");
-                _ktSettings.applicationSettings.inventSyncField_4 = (applicationSettings & 0x00001000) != 0;        // "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_4");
-                _ktSettings.applicationSettings.inventSyncQuantity = (applicationSettings & 0x00002000) != 0;       // "APPLICATIONSETTINGS_INVEN_SYNC_QUANTITY");
-                _ktSettings.applicationSettings.doNotSendCR = (applicationSettings & 0x00004000) != 0;              // "APPLICATIONSETTINGS_DO_NOT_SEND_CR");
-                _ktSettings.applicationSettings.attachMasterSlaveFlag = (applicationSettings & 0x00008000) != 0;    // "APPLICATIONSETTINGS_ATTACH_MASTER_SLAVE_FLAG");
-                _ktSettings.applicationSettings.wedgeWithCopyPaste = (applicationSettings & 0x00010000) != 0;       // Wedge Only
+                _ktSettings.applicationSettings.attachQty = (applicationSettings & (uint)KTApplicationSettingsMasking.ATTACH_QTY_MASKING) != 0;
+                _ktSettings.applicationSettings.syncNonCompliantData = (applicationSettings & (uint)KTApplicationSettingsMasking.SYNC_NON_COMPLIANT_DATA_MASKING) != 0;
+                _ktSettings.applicationSettings.combineStepData = (applicationSettings & (uint)KTApplicationSettingsMasking.COMBINE_STEP_DATA_MASKING) != 0;
+                _ktSettings.applicationSettings.syncNormalData = !((applicationSettings & (uint)KTApplicationSettingsMasking.SYNC_NORMAL_DATA_MASKING) != 0);
+                _ktSettings.applicationSettings.syncApplicationData = !((applicationSettings & (uint)KTApplicationSettingsMasking.SYNC_APPLICATION_DATA_MASKING) != 0);
+                _ktSettings.applicationSettings.attachZeroQty = (applicationSettings & (uint)KTApplicationSettingsMasking.ATTACH_ZERO_QTY_MASKING) != 0;
+                _ktSettings.applicationSettings.syncZeroQty = (applicationSettings & (uint)KTApplicationSettingsMasking.SYNC_ZERO_QTY_MASKING) != 0;
+                _ktSettings.applicationSettings.appendDataToFile = (applicationSettings & (uint)KTApplicationSettingsMasking.APPEND_DATA_TO_FILE_MASKING) != 0;
+                _ktSettings.applicationSettings.separateDateTime = (applicationSettings & (uint)KTApplicationSettingsMasking.SEPARATE_DATA_TIME_MASKING) != 0;
+                _ktSettings.applicationSettings.inventSyncField_1 = (applicationSettings & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_1_MASKING) != 0;
+                _ktSettings.applicationSettings.inventSyncField_2 = (applicationSettings & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_2_MASKING) != 0;
+                _ktSettings.applicationSettings.inventSyncField_3 = (applicationSettings & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_3_MASKING) != 0;
+                _ktSettings.applicationSettings.inventSyncField_4 = (applicationSettings & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_4_MASKING) != 0;
+                _ktSettings.applicationSettings.inventSyncQuantity = (applicationSettings & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_QTY_MASKING) != 0;
+                _ktSettings.applicationSettings.doNotSendCR = (applicationSettings & (uint)KTApplicationSettingsMasking.DO_NOT_SEND_CR_MASKING) != 0;
+                _ktSettings.applicationSettings.attachMasterSlaveFlag = (applicationSettings & (uint)KTApplicationSettingsMasking.ATTACH_MASTER_SLAVE_FLAG_MASKING) != 0;
+                _ktSettings.applicationSettings.wedgeWithCopyPaste = (applicationSettings & (uint)KTApplicationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING) != 0;
 
                 //------------------------------------------------
                 data = Registry.GetValue(key.Name, "Barcode Delay", null )as byte[];
@@ -778,37 +778,37 @@ namespace Setup
                 value = GetUInt32Value(data);
 
                 _ktSettings.synchronizationSettings = new KTSynchronizationSettings();
-                _ktSettings.synchronizationSettings.useSelectedPort = (value & 0x00000001) != 0;               // "SYNCSETTINGS_USE_SELECTED_PORT");
-                _ktSettings.synchronizationSettings.autoConnect = (value & 0x00000002) != 0;                   // "SYNCSETTINGS_AUTO_CONNECT");
-                _ktSettings.synchronizationSettings.openConnect = (value & 0x00000004) != 0;                   // "SYNCSETTINGS_OPEN_CONNECTION");
-                _ktSettings.synchronizationSettings.saveToFile = (value & 0x00000008) != 0;                    // "SYNCSETTINGS_SAVE_TO_FILE");
-                _ktSettings.synchronizationSettings.defaultLocation = (value & 0x00000010) != 0;               // "SYNCSETTINGS_DEFAULT_LOCATION");
-                _ktSettings.synchronizationSettings.specifyLocation = (value & 0x00000020) != 0;               // "SYNCSETTINGS_SPECIFY_LOCATION");
-                _ktSettings.synchronizationSettings.attachType = (value & 0x00000040) != 0;                    // "SYNCSETTINGS_ATTACH_QTY");
-                _ktSettings.synchronizationSettings.attachTimestamp = (value & 0x00000080) != 0;               // "SYNCSETTINGS_ATTACH_TIMESTAMP");
-                _ktSettings.synchronizationSettings.eraseDataFile = (value & 0x00000100) != 0;                 // "SYNCSETTINGS_ERASE_DATA_FILE");
-                _ktSettings.synchronizationSettings.sendToApplication = (value & 0x00000200) != 0;             // "SYNCSETTINGS_SEND_TO_APPLCATION");
-                _ktSettings.synchronizationSettings.activeWindow = (value & 0x00000400) != 0;                  // "SYNCSETTINGS_ACTIVE_WINDOW");
-                _ktSettings.synchronizationSettings.notepad = (value & 0x00000800) != 0;                       // "SYNCSETTINGS_NOTEPAD");
-                _ktSettings.synchronizationSettings.excel = (value & 0x00001000) != 0;                         // "SYNCSETTINGS_EXCEL");
-                _ktSettings.synchronizationSettings.userDefinedApp = (value & 0x00002000) != 0;                // "SYNCSETTINGS_USERDEFINED_APP");
-                _ktSettings.synchronizationSettings.sendDataOnlyNewData = (value & 0x00004000) != 0;           // "SYNCSETTINGS_SEND_DATA_ONLY_NEW_DATA");
-                _ktSettings.synchronizationSettings.autoSyncWhenConnected = (value & 0x00008000) != 0;         // "SYNCSETTINGS_AUTO_SYNC_WHEN_CONNECTED");
-                _ktSettings.synchronizationSettings.attachSerialNo = (value & 0x00010000) != 0;                // "SYNCSETTINGS_ATTACH_SERIAL_NO");
-                _ktSettings.synchronizationSettings.syncSystemTime = (value & 0x00020000) != 0;                // "SYNCSETTINGS_SYNC_SYSTEM_TIME");
-                _ktSettings.synchronizationSettings.wedgeMode = (value & 0x00040000) != 0;                     // "SYNCSETTINGS_WEDGE_MODE");
-                _ktSettings.synchronizationSettings.wedgeKeepData = (value & 0x00080000) != 0;                 // "SYNCSETTINGS_WEDGE_KEEP_DATA");
-                _ktSettings.synchronizationSettings.wedgeKeepDataIfSent = (value & 0x00100000) != 0;           // "SYNCSETTINGS_WEDGE_KEEP_DATA_IF_SENT");
-                _ktSettings.synchronizationSettings.lastConnect = (value & 0x00200000) != 0;                   // "SYNCSETTINGS_LAST_CONNECT");
-                _ktSettings.synchronizationSettings.beepWhileSync = (value & 0x00400000) != 0;                 // "SYNCSETTINGS_BEEP_WHILE_SYNC");
-                _ktSettings.synchronizationSettings.confirmConnection = (value & 0x00800000) != 0;             // "SYNCSETTINGS_CONFIRM_CONNECTION");
-                _ktSettings.synchronizationSettings.confirmSync = (value & 0x01000000) != 0;                   // "SYNCSETTINGS_CONFIRM_SYNC");
-                _ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent = (value & 0x02000000) != 0;        // "SYNCSETTINGS_WEDGE_KEEP_DATA_IF_NOT_SENT"
-                _ktSettings.synchronizationSettings.burstModeSync = (value & 0x04000000) != 0;                 // "SYNCSETTINGS_BURST_MODE_SYNC"
-                _ktSettings.synchronizationSettings.minimizeOnStart = (value & 0x08000000) != 0;               // "SYNCSETTINGS_MINIMIZE_ON_START"
-                _ktSettings.synchronizationSettings.keepBTConnection = (value & 0x10000000) != 0;              // "SYNCSETTINGS_KEEP_BT_CONNECTION"
-                _ktSettings.synchronizationSettings.wedgeWithCopyPaste = (value & 0x20000000) != 0;            // "SYNCSETTINGS_WEDGE_WITH_COPY_PASTE"
-                _ktSettings.synchronizationSettings.filenamewithserial = (value & 0x40000000) != 0;            // "SYNCSETTINGS_FILENAME_WITH_SERIAL"
+                _ktSettings.synchronizationSettings.useSelectedPort = (value & (uint)KTSynchronizationSettingsMasking.USE_SELECTED_PORT_MASKING) != 0;
+                _ktSettings.synchronizationSettings.autoConnect = (value & (uint)KTSynchronizationSettingsMasking.AUTO_CONNECT_MASKING) != 0;
+                _ktSettings.synchronizationSettings.openConnect = (value & (uint)KTSynchronizationSettingsMasking.OPEN_CONNECT_MASKING) != 0;
+                _ktSettings.synchronizationSettings.saveToFile = (value & (uint)KTSynchronizationSettingsMasking.SAVE_TO_FILE_MASKING) != 0;
+                _ktSettings.synchronizationSettings.defaultLocation = (value & (uint)KTSynchronizationSettingsMasking.DEFAULT_LOCATION_MASKING) != 0;
+                _ktSettings.synchronizationSettings.specifyLocation = (value & (uint)KTSynchronizationSettingsMasking.SPECIFY_LOCATION_MASKING) != 0;
+                _ktSettings.synchronizationSettings.attachType = (value & (uint)KTSynchronizationSettingsMasking.ATTACH_TYPE_MASKING) != 0;
+                _ktSettings.synchronizationSettings.attachTimestamp = (value & (uint)KTSynchronizationSettingsMasking.ATTACH_TIME_STAMP_MASKING) != 0;
+                _ktSettings.synchronizationSettings.eraseDataFile = (value & (uint)KTSynchronizationSettingsMasking.ERASE_DATA_FILE_MASKING) != 0;
+                _ktSettings.synchronizationSettings.sendToApplication = (value & (uint)KTSynchronizationSettingsMasking.SEND_TO_APPLICATION_MASKING) != 0;
+                _ktSettings.synchronizationSettings.activeWindow = (value & (uint)KTSynchronizationSettingsMasking.ACTIVE_WINDOW_MASKING) != 0;
+                _ktSettings.synchronizationSettings.notepad = (value & (uint)KTSynchronizationSettingsMasking.NOTEPAD_MASKING) != 0;
+                _ktSettings.synchronizationSettings.excel = (value & (uint)KTSynchronizationSettingsMasking.EXCEL_MASKING) != 0;
+                _ktSettings.synchronizationSettings.userDefinedApp = (value & (uint)KTSynchronizationSettingsMasking.USER_DEFINED_APP_MASKING) != 0;
+                _ktSettings.synchronizationSettings.sendDataOnlyNewData = (value & (uint)KTSynchronizationSettingsMasking.SEND_DATA_ONLY_NEW_DATA_MASKING) != 0;
+                _ktSettings.synchronizationSettings.autoSyncWhenConnected = (value & (uint)KTSynchronizationSettingsMasking.AUTO_SYNC_WHEN_CONNECTED_MASKING) != 0;
+                _ktSettings.synchronizationSettings.attachSerialNo = (value & (uint)KTSynchronizationSettingsMasking.ATTACH_SERIAL_NO_MASKING) != 0;
+                _ktSettings.synchronizationSettings.syncSystemTime = (value & (uint)KTSynchronizationSettingsMasking.SYNC_SYSTEM_TIME_MASKING) != 0;
+                _ktSettings.synchronizationSettings.wedgeMode = (value & (uint)KTSynchronizationSettingsMasking.WEDGE_MODE_MASKING) != 0;
+                _ktSettings.synchronizationSettings.wedgeKeepData = (value & (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_MASKING) != 0;
+                _ktSettings.synchronizationSettings.wedgeKeepDataIfSent = (value & (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_SENT_MASKING) != 0;
+                _ktSettings.synchronizationSettings.lastConnect = (value & (uint)KTSynchronizationSettingsMasking.LAST_CONNECT_MASKING) != 0;
+                _ktSettings.synchronizationSettings.beepWhileSync = (value & (uint)KTSynchronizationSettingsMasking.BEEP_WHILE_SYNC_MASKING) != 0;
+                _ktSettings.synchronizationSettings.confirmConnection = (value & (uint)KTSynchronizationSettingsMasking.CONFIRM_CONNECTION_MASKING) != 0;
+                _ktSettings.synchronizationSettings.confirmSync = (value & (uint)KTSynchronizationSettingsMasking.CONFIRM_SYNC_MASKING) != 0;
+                _ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent = (value & (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_NOT_SENT_MASKING) != 0;
+                _ktSettings.synchronizationSettings.burstModeSync = (value & (uint)KTSynchronizationSettingsMasking.BURST_MODE_SYNC_MASKING) != 0;
+                _ktSettings.synchronizationSettings.minimizeOnStart = (value & (uint)KTSynchronizationSettingsMasking.MINIMIZE_ON_START_MASKING) != 0;
+                _ktSettings.synchronizationSettings.keepBTConnection = (value & (uint)KTSynchronizationSettingsMasking.KEEP_BT_CONNECTION_MASKING) != 0;
+                _ktSettings.synchronizationSettings.wedgeWithCopyPaste = (value & (uint)KTSynchronizationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING) != 0;
+                _ktSettings.synchronizationSettings.filenamewithserial = (value & (uint)KTSynchronizationSettingsMasking.FILENAME_WITH_SERIAL_MASKING) != 0;
 
 
                 _ktSettings.userDefineApplication = Registry.GetValue(key.Name, "Userdefined Application", string.Empty) as string;
@@ -887,59 +887,47 @@ namespace Setup
                 //------------------------------------------------
                 // ValneNex Plus Application Settings
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
-                value = ((_ktSettings.applicationSettings.attachQty == true) ? (uint)0x00000001 : 0) |    // "APPLICATIONSETTINGS_ATTACH_QTY
-                        ((_ktSettings.applicationSettings.syncNonCompliantData == true) ? (uint)0x00000002 : 0) |  // "APPLICATIONSETTINGS_SYNC_NONCOMPLIANT_DATA");
-                        ((_ktSettings.applicationSettings.combineStepData == true) ? (uint)0x00000004 : 0) |  // "APPLICATIONSETTINGS_COMBINE_STEP_DATA");
-                        ((_ktSettings.applicationSettings.syncNormalData == true) ? (uint)0x00000000 : (uint)0x00000008) |  // "APPLICATIONSETTINGS_SYNC_NORMAL_DATA)");
-                        ((_ktSettings.applicationSettings.syncApplicationData == true) ? (uint)0x00000000 : (uint)0x00000010) |  // "APPLICATIONSETTINGS_SYNC_APPLICATION_DATA");
-                        ((_ktSettings.applicationSettings.attachZeroQty == true) ? (uint)0x00000020 : 0) |   // "APPLICATIONSETTINGS_ATTACH_ZERO_QTY");
-                        ((_ktSettings.applicationSettings.syncZeroQty == true) ? (uint)0x00000040 : 0) |     // "APPLICATIONSETTINGS_SYNC_ZERO_QTY");
-                        ((_ktSettings.applicationSettings.appendDataToFile == true) ? (uint)0x00000080 : 0) |// "APPLICATIONSETTINGS_APPEND_DATA_TO_FILE");
-                        ((_ktSettings.applicationSettings.separateDateTime == true) ? (uint)0x00000100 : 0) |// "APPLICATIONSETTINGS_SEPARATE_DATE_TIME");
-                        ((_ktSettings.applicationSettings.inventSyncField_1 == true) ? (uint)0x00000200 : 0) |// "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_1");
-                        ((_ktSettings.applicationSettings.inventSyncField_2 == true) ? (uint)0x00000400 : 0) |// "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_2");
-                        ((_ktSettings.applicationSettings.inventSyncField_3 == true) ? (uint)0x00000800 : 0) |// "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_3");
-                        ((_ktSettings.applicationSettings.inventSyncField_4 == true) ? (uint)0x00001000 : 0) |// "APPLICATIONSETTINGS_INVEN_SYNC_FIELD_4");
-                        ((_ktSettings.applicationSettings.inventSyncQuantity == true) ? (uint)0x00002000 : 0) |  // "APPLICATIONSETTINGS_INVEN_SYNC_QUANTITY");
-                        ((_ktSettings.applicationSettings.doNotSendCR == true) ? (uint)0x00004000 : 0) |     // "APPLICATIONSETTINGS_DO_NOT_SEND_CR");
-                        ((_ktSettings.applicationSettings.wedgeWithCopyPaste == true) ? (uint)0x00010000 : 0) | // Wedge Only
-                        ((_ktSettings.applicationSettings.attachMasterSlaveFlag == true) ? (uint)0x00008000 : 0); // "APPLICATIONSETTINGS_ATTACH_MASTER_SLAVE_FLAG");
+                value = ((_ktSettings.applicationSettings.attachQty == true) ? (uint)KTApplicationSettingsMasking.ATTACH_QTY_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.syncNonCompliantData == true) ? (uint)KTApplicationSettingsMasking.SYNC_NON_COMPLIANT_DATA_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.combineStepData == true) ? (uint)KTApplicationSettingsMasking.COMBINE_STEP_DATA_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.syncNormalData == true) ? 0 : (uint)KTApplicationSettingsMasking.SYNC_NORMAL_DATA_MASKING) |
+                        ((_ktSettings.applicationSettings.syncApplicationData == true) ? 0 : (uint)KTApplicationSettingsMasking.SYNC_APPLICATION_DATA_MASKING) |
+                        ((_ktSettings.applicationSettings.attachZeroQty == true) ? (uint)KTApplicationSettingsMasking.ATTACH_ZERO_QTY_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.syncZeroQty == true) ? (uint)KTApplicationSettingsMasking.SYNC_ZERO_QTY_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.appendDataToFile == true) ? (uint)KTApplicationSettingsMasking.APPEND_DATA_TO_FILE_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.separateDateTime == true) ? (uint)KTApplicationSettingsMasking.SEPARATE_DATA_TIME_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.inventSyncField_1 == true) ? (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_1_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.inventSyncField_2 == true) ? (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_2_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.inventSyncField_3 == true) ? (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_3_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.inventSyncField_4 == true) ? (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_4_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.inventSyncQuantity == true) ? (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_QTY_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.doNotSendCR == true) ? (uint)KTApplicationSettingsMasking.DO_NOT_SEND_CR_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.wedgeWithCopyPaste == true) ? (uint)KTApplicationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING : 0) |
+                        ((_ktSettings.applicationSettings.attachMasterSlaveFlag == true) ? (uint)KTApplicationSettingsMasking.ATTACH_MASTER_SLAVE_FLAG_MASKING : 0);
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Application Settings", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.barcodeDelay;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Barcode Delay", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.barcodeTerminator;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Barcode Terminator", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.characterDelay;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Character Delay", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.connectedComPort;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Connected COM Port", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.dataDelimiter;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Data Delimiter", byteArray);
@@ -947,15 +935,11 @@ namespace Setup
                 Registry.SetValue(key.Name, "DefaultDirectory", _ktSettings.defaultDirectory);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.enableWedgeMode;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Enable Wedge Mode", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.fieldDelay;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Field Delay", byteArray);
@@ -963,50 +947,36 @@ namespace Setup
                 Registry.SetValue(key.Name, "Founded COM Ports", _ktSettings.foundedComPorts);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.hhd1DSymbologySelection;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "HHP 1D SymbologySelection", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.hhd1stSymbologyOptions;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "HHP 1st SymbologyOptions", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.hhd2DSymbologySelection;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "HHP 2D SymbologySelection", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.hhd2ndSymbologyOptions;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "HHP 2nd SymbologyOptions", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.initialDelay;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Initial Delay", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.isRunning;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "IsRunning", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.keepDataInKDC;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Keep data in KDC", byteArray);
@@ -1014,36 +984,26 @@ namespace Setup
                 Registry.SetValue(key.Name, "ElnoTra", _ktSettings.elnotra);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.lastConnectedPort;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Last connected port", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.locationOfQuantity;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Location of Quantity", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.locationOfSerialNo;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Location of Serial No", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.minimumBarcodeLength;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Minimum BarCode Length", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.orderOfData;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Order of Data", byteArray);
@@ -1051,29 +1011,21 @@ namespace Setup
                 Registry.SetValue(key.Name, "PreFix", _ktSettings.prefix);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.readingTimeout;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Reading Timeout", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.recordDelimiter;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Record Delimiter", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.securityLevel;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Security Level", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.selectedPort;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "SelectedPort", byteArray);
@@ -1083,53 +1035,47 @@ namespace Setup
                 Registry.SetValue(key.Name, "Suffix", _ktSettings.suffix);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.symbologyOptions;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "SymbologyOptions", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.symbologySelection;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "SymbologySelection", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
-                value = ((_ktSettings.synchronizationSettings.useSelectedPort) ? (uint)0x00000001 : 0) |           // "SYNCSETTINGS_USE_SELECTED_PORT");
-                        ((_ktSettings.synchronizationSettings.autoConnect) ? (uint)0x00000002 : 0) |               // "SYNCSETTINGS_AUTO_CONNECT");
-                        ((_ktSettings.synchronizationSettings.openConnect) ? (uint)0x00000004 : 0) |               // "SYNCSETTINGS_OPEN_CONNECTION");
-                        ((_ktSettings.synchronizationSettings.saveToFile) ? (uint)0x00000008 : 0) |                // "SYNCSETTINGS_SAVE_TO_FILE");
-                        ((_ktSettings.synchronizationSettings.defaultLocation) ? (uint)0x00000010 : 0) |           // "SYNCSETTINGS_DEFAULT_LOCATION");
-                        ((_ktSettings.synchronizationSettings.specifyLocation) ? (uint)0x00000020 : 0) |           // "SYNCSETTINGS_SPECIFY_LOCATION");
-                        ((_ktSettings.synchronizationSettings.attachType) ? (uint)0x00000040 : 0) |                // "SYNCSETTINGS_ATTACH_QTY");
-                        ((_ktSettings.synchronizationSettings.attachTimestamp) ? (uint)0x00000080 : 0) |           // "SYNCSETTINGS_ATTACH_TIMESTAMP");
-                        ((_ktSettings.synchronizationSettings.eraseDataFile) ? (uint)0x00000100 : 0) |             // "SYNCSETTINGS_ERASE_DATA_FILE");
-                        ((_ktSettings.synchronizationSettings.sendToApplication) ? (uint)0x00000200 : 0) |         // "SYNCSETTINGS_SEND_TO_APPLCATION");
-                        ((_ktSettings.synchronizationSettings.activeWindow) ? (uint)0x00000400 : 0) |              // "SYNCSETTINGS_ACTIVE_WINDOW");
-                        ((_ktSettings.synchronizationSettings.notepad) ? (uint)0x00000800 : 0) |                   // "SYNCSETTINGS_NOTEPAD");
-                        ((_ktSettings.synchronizationSettings.excel) ? (uint)0x00001000 : 0) |                     // "SYNCSETTINGS_EXCEL");
-                        ((_ktSettings.synchronizationSettings.userDefinedApp) ? (uint)0x00002000 : 0) |            // "SYNCSETTINGS_USERDEFINED_APP");
-                        ((_ktSettings.synchronizationSettings.sendDataOnlyNewData) ? (uint)0x00004000 : 0) |       // "SYNCSETTINGS_SEND_DATA_ONLY_NEW_DATA");
-                        ((_ktSettings.synchronizationSettings.autoSyncWhenConnected) ? (uint)0x00008000 : 0) |     // "SYNCSETTINGS_AUTO_SYNC_WHEN_CONNECTED");
-                        ((_ktSettings.synchronizationSettings.attachSerialNo) ? (uint)0x00010000 : 0) |            // "SYNCSETTINGS_ATTACH_SERIAL_NO");
-                        ((_ktSettings.synchronizationSettings.syncSystemTime) ? (uint)0x00020000 : 0) |            // "SYNCSETTINGS_SYNC_SYSTEM_TIME");
-                        ((_ktSettings.synchronizationSettings.wedgeMode) ? (uint)0x00040000 : 0) |                 // "SYNCSETTINGS_WEDGE_MODE");
-                        ((_ktSettings.synchronizationSettings.wedgeKeepData) ? (uint)0x00080000 : 0) |             // "SYNCSETTINGS_WEDGE_KEEP_DATA");
-                        ((_ktSettings.synchronizationSettings.wedgeKeepDataIfSent) ? (uint)0x00100000 : 0) |       // "SYNCSETTINGS_WEDGE_KEEP_DATA_IF_SENT");
-                        ((_ktSettings.synchronizationSettings.lastConnect) ? (uint)0x00200000 : 0) |               // "SYNCSETTINGS_LAST_CONNECT");
-                        ((_ktSettings.synchronizationSettings.beepWhileSync) ? (uint)0x00400000 : 0) |             // "SYNCSETTINGS_BEEP_WHILE_SYNC");
-                        ((_ktSettings.synchronizationSettings.confirmConnection) ? (uint)0x00800000 : 0) |         // "SYNCSETTINGS_CONFIRM_CONNECTION");
-                        ((_ktSettings.synchronizationSettings.confirmSync) ? (uint)0x01000000 : 0) |               // "SYNCSETTINGS_CONFIRM_SYNC");
-                        ((_ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent) ? (uint)0x02000000 : 0) |    // "SYNCSETTINGS_WEDGE_KEEP_DATA_IF_NOT_SENT"
-                        ((_ktSettings.synchronizationSettings.burstModeSync) ? (uint)0x04000000 : 0) |             // "SYNCSETTINGS_BURST_MODE_SYNC"
-                        ((_ktSettings.synchronizationSettings.minimizeOnStart) ? (uint)0x08000000 : 0) |           // "SYNCSETTINGS_MINIMIZE_ON_START"
-                        ((_ktSettings.synchronizationSettings.keepBTConnection) ? (uint)0x10000000 : 0) |          // "SYNCSETTINGS_KEEP_BT_CONNECTION"
-                        ((_ktSettings.synchronizationSettings.wedgeWithCopyPaste) ? (uint)0x20000000 : 0) |         // "SYNCSETTINGS_WEDGE_WITH_COPY_PASTE"
-                        ((_ktSettings.synchronizationSettings.filenamewithserial) ? (uint)0x40000000 : 0);          // "SYNCSETTINGS_FILENAME_WITH_SERIAL"
+                value = ((_ktSettings.synchronizationSettings.useSelectedPort) ? (uint)KTSynchronizationSettingsMasking.USE_SELECTED_PORT_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.autoConnect) ? (uint)KTSynchronizationSettingsMasking.AUTO_CONNECT_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.openConnect) ? (uint)KTSynchronizationSettingsMasking.OPEN_CONNECT_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.saveToFile) ? (uint)KTSynchronizationSettingsMasking.SAVE_TO_FILE_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.defaultLocation) ? (uint)KTSynchronizationSettingsMasking.DEFAULT_LOCATION_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.specifyLocation) ? (uint)KTSynchronizationSettingsMasking.SPECIFY_LOCATION_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.attachType) ? (uint)KTSynchronizationSettingsMasking.ATTACH_TYPE_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.attachTimestamp) ? (uint)KTSynchronizationSettingsMasking.ATTACH_TIME_STAMP_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.eraseDataFile) ? (uint)KTSynchronizationSettingsMasking.ERASE_DATA_FILE_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.sendToApplication) ? (uint)KTSynchronizationSettingsMasking.SEND_TO_APPLICATION_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.activeWindow) ? (uint)KTSynchronizationSettingsMasking.ACTIVE_WINDOW_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.notepad) ? (uint)KTSynchronizationSettingsMasking.NOTEPAD_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.excel) ? (uint)KTSynchronizationSettingsMasking.EXCEL_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.userDefinedApp) ? (uint)KTSynchronizationSettingsMasking.USER_DEFINED_APP_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.sendDataOnlyNewData) ? (uint)KTSynchronizationSettingsMasking.SEND_DATA_ONLY_NEW_DATA_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.autoSyncWhenConnected) ? (uint)KTSynchronizationSettingsMasking.AUTO_SYNC_WHEN_CONNECTED_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.attachSerialNo) ? (uint)KTSynchronizationSettingsMasking.ATTACH_SERIAL_NO_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.syncSystemTime) ? (uint)KTSynchronizationSettingsMasking.SYNC_SYSTEM_TIME_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.wedgeMode) ? (uint)KTSynchronizationSettingsMasking.WEDGE_MODE_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.wedgeKeepData) ? (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.wedgeKeepDataIfSent) ? (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_SENT_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.lastConnect) ? (uint)KTSynchronizationSettingsMasking.LAST_CONNECT_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.beepWhileSync) ? (uint)KTSynchronizationSettingsMasking.BEEP_WHILE_SYNC_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.confirmConnection) ? (uint)KTSynchronizationSettingsMasking.CONFIRM_CONNECTION_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.confirmSync) ? (uint)KTSynchronizationSettingsMasking.CONFIRM_SYNC_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent) ? (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_NOT_SENT_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.burstModeSync) ? (uint)KTSynchronizationSettingsMasking.BURST_MODE_SYNC_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.minimizeOnStart) ? (uint)KTSynchronizationSettingsMasking.MINIMIZE_ON_START_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.keepBTConnection) ? (uint)KTSynchronizationSettingsMasking.KEEP_BT_CONNECTION_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.wedgeWithCopyPaste) ? (uint)KTSynchronizationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING : 0) |
+                        ((_ktSettings.synchronizationSettings.filenamewithserial) ? (uint)KTSynchronizationSettingsMasking.FILENAME_WITH_SERIAL_MASKING : 0);
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Synchronization Settings", byteArray);
 
@@ -1138,36 +1084,26 @@ namespace Setup
                 Registry.SetValue(key.Name, "Userdefined App Title", _ktSettings.userDefineAppTitle);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.operationType;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Operation Type", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.operationMode;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Operation Mode", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.selectionMode;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Selection Mode", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = _ktSettings.socialDistanceBeep;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Social Distance Beep", byteArray);
 
                 //------------------------------------------------
-                value = 0;
-                byteArray = null;
                 value = (uint)_ktSettings.dataDestination;
                 byteArray = GetByteArray(value);
                 Registry.SetValue(key.Name, "Data Destination", byteArray);
@@ -1263,7 +1199,7 @@ namespace Setup
                     {
                         waitWindow = new WaitWindow();
                         waitWindow.ShowWait(this);
-                    }), System.Array.Empty<object>());
+                    }));
 
                     try
                     {
@@ -1368,10 +1304,9 @@ namespace Setup
                             //Remove Root Folder
                             try
                             {
-                                string valneNexRoot = VALNENEX_ROOT_FOLDER;
                                 if (true == Directory.Exists(VALNENEX_ROOT_FOLDER))
                                 {
-                                    Directory.Delete(valneNexRoot, true);
+                                    Directory.Delete(VALNENEX_ROOT_FOLDER, true);
                                     Thread.Sleep(1000);
                                 }
                             }
@@ -1497,12 +1432,7 @@ namespace Setup
 
                 if (ports.Count > 0)
                 {
-                    string[] comPorts = new string[ports.Count];
-                    for (int i = 0; i < ports.Count; i++)
-                    {
-                        comPorts[i] = ports[i];
-                    }
-                    return comPorts;
+                    return ports.ToArray();
                 }
             }
             catch (Exception)
