@@ -213,7 +213,7 @@ namespace ValneNex.Menu.Language
         public static MultiLanguage Instance { get; } = new MultiLanguage();
 
         /// <summary>
-        /// A font table embedded from menu_c/Fonts (blank placeholders of the font sizes; the real tables are the maker's).
+        /// A font table embedded from src/Fonts (blank placeholders of the font sizes; the real tables are the maker's).
         /// </summary>
         static byte[] LoadFont(string fileName)
         {
