@@ -441,7 +441,7 @@ namespace ValneNex
             }
         }
 
-        private void ImporteButton_Click(object sender, RoutedEventArgs e)
+        private void ImportButton_Click(object sender, RoutedEventArgs e)
         {
             ImportApplication();
         }

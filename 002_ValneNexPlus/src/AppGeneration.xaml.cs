@@ -198,9 +198,9 @@ namespace ValneNex
                 return;
             }
 
-            string text2 = (string)App.Current.TryFindResource("wait_import_application");
+            string waitText = (string)App.Current.TryFindResource("wait_import_application");
 
-            ShowProgressWithAction(text2, (ProgressWindow window) =>
+            ShowProgressWithAction(waitText, (ProgressWindow window) =>
             {
                 using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {

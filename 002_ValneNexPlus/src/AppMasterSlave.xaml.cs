@@ -83,7 +83,7 @@ namespace ValneNex
                 {
                     progressWindow.Text = progressWindow.Text = fail;
                 }
-                Thread.Sleep((int)1000);
+                Thread.Sleep(1000);
 
                 Dispatcher.BeginInvoke(new Action(() => { Close(); }));
             });
@@ -193,7 +193,7 @@ namespace ValneNex
                             }));
                         }
                     }
-                    Thread.Sleep((int)1000);
+                    Thread.Sleep(1000);
                 });
             }
             else

@@ -51,7 +51,7 @@ namespace ValneNex
         private void FileMenu_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             _kdcReaderWrapperList = null;
-            this.del = null;
+            this.requestKDCReaderWrapperList = null;
         }
         /// <summary>
         /// Show dialog
@@ -95,7 +95,7 @@ namespace ValneNex
         #endregion
         #region Private data
 
-        public RequestKDCReaderWrapperList del;
+        public RequestKDCReaderWrapperList requestKDCReaderWrapperList;
 
 
         #endregion
@@ -188,9 +188,9 @@ namespace ValneNex
         /// <returns></returns>
         private ObservableCollection<KDCReaderWrapper> FileMenu_RequestKDCReaderWrapperList()
         {
-            if(del != null)
+            if(requestKDCReaderWrapperList != null)
             {
-                return del();
+                return requestKDCReaderWrapperList();
             }
             else
             {
@@ -204,7 +204,7 @@ namespace ValneNex
             if(_anyKDCConnected == true)
             {
                 BluetoothRegisterWindow win = new BluetoothRegisterWindow();
-                win.del += FileMenu_RequestKDCReaderWrapperList;
+                win.requestKDCReaderWrapperList += FileMenu_RequestKDCReaderWrapperList;
                 win.Owner = this;
                 win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 win.ShowDialog();
@@ -219,7 +219,7 @@ namespace ValneNex
             if(_anyKDCConnected == true)
             {
                 BitmapControlWindow win = new BitmapControlWindow();
-                win.del += FileMenu_RequestKDCReaderWrapperList;
+                win.requestKDCReaderWrapperList += FileMenu_RequestKDCReaderWrapperList;
                 win.Owner = this;
                 win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 win.ShowDialog();
@@ -258,7 +258,7 @@ namespace ValneNex
             if(_anyKDCConnected == true)
             {
                 AllConfigurationWindow win = new AllConfigurationWindow();
-                win.del += FileMenu_RequestKDCReaderWrapperList;
+                win.requestKDCReaderWrapperList += FileMenu_RequestKDCReaderWrapperList;
                 win.Owner = this;
                 win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 win.ShowDialog();
@@ -273,7 +273,7 @@ namespace ValneNex
             if(_anyKDCConnected == true)
             {
                 DownloadFontWindow win = new DownloadFontWindow();
-                win.del += FileMenu_RequestKDCReaderWrapperList;
+                win.requestKDCReaderWrapperList += FileMenu_RequestKDCReaderWrapperList;
                 win.Owner = this;
                 win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 win.ShowDialog();

@@ -184,23 +184,23 @@ namespace ValneNex
 				Func<string, string> readString = name => Registry.GetValue(keyName, name, string.Empty) as string;
 
 				uint appFlags = readValue("Application Settings");
-				ktSettings.applicationSettings.attachQty = (appFlags & 0x1u) != 0u;
-				ktSettings.applicationSettings.syncNonCompliantData = (appFlags & 0x2u) != 0u;
-				ktSettings.applicationSettings.combineStepData = (appFlags & 0x4u) != 0u;
-				ktSettings.applicationSettings.syncNormalData = (appFlags & 0x8u) == 0u;
-				ktSettings.applicationSettings.syncApplicationData = (appFlags & 0x10u) == 0u;
-				ktSettings.applicationSettings.attachZeroQty = (appFlags & 0x20u) != 0u;
-				ktSettings.applicationSettings.syncZeroQty = (appFlags & 0x40u) != 0u;
-				ktSettings.applicationSettings.appendDataToFile = (appFlags & 0x80u) != 0u;
-				ktSettings.applicationSettings.separateDateTime = (appFlags & 0x100u) != 0u;
-				ktSettings.applicationSettings.inventSyncField_1 = (appFlags & 0x200u) != 0u;
-				ktSettings.applicationSettings.inventSyncField_2 = (appFlags & 0x400u) != 0u;
-				ktSettings.applicationSettings.inventSyncField_3 = (appFlags & 0x800u) != 0u;
-				ktSettings.applicationSettings.inventSyncField_4 = (appFlags & 0x1000u) != 0u;
-				ktSettings.applicationSettings.inventSyncQuantity = (appFlags & 0x2000u) != 0u;
-				ktSettings.applicationSettings.doNotSendCR = (appFlags & 0x4000u) != 0u;
-				ktSettings.applicationSettings.attachMasterSlaveFlag = (appFlags & 0x8000u) != 0u;
-				ktSettings.applicationSettings.wedgeWithCopyPaste = (appFlags & 0x10000u) != 0u;
+				ktSettings.applicationSettings.attachQty = (appFlags & (uint)KTApplicationSettingsMasking.ATTACH_QTY_MASKING) != 0u;
+				ktSettings.applicationSettings.syncNonCompliantData = (appFlags & (uint)KTApplicationSettingsMasking.SYNC_NON_COMPLIANT_DATA_MASKING) != 0u;
+				ktSettings.applicationSettings.combineStepData = (appFlags & (uint)KTApplicationSettingsMasking.COMBINE_STEP_DATA_MASKING) != 0u;
+				ktSettings.applicationSettings.syncNormalData = (appFlags & (uint)KTApplicationSettingsMasking.SYNC_NORMAL_DATA_MASKING) == 0u;
+				ktSettings.applicationSettings.syncApplicationData = (appFlags & (uint)KTApplicationSettingsMasking.SYNC_APPLICATION_DATA_MASKING) == 0u;
+				ktSettings.applicationSettings.attachZeroQty = (appFlags & (uint)KTApplicationSettingsMasking.ATTACH_ZERO_QTY_MASKING) != 0u;
+				ktSettings.applicationSettings.syncZeroQty = (appFlags & (uint)KTApplicationSettingsMasking.SYNC_ZERO_QTY_MASKING) != 0u;
+				ktSettings.applicationSettings.appendDataToFile = (appFlags & (uint)KTApplicationSettingsMasking.APPEND_DATA_TO_FILE_MASKING) != 0u;
+				ktSettings.applicationSettings.separateDateTime = (appFlags & (uint)KTApplicationSettingsMasking.SEPARATE_DATA_TIME_MASKING) != 0u;
+				ktSettings.applicationSettings.inventSyncField_1 = (appFlags & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_1_MASKING) != 0u;
+				ktSettings.applicationSettings.inventSyncField_2 = (appFlags & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_2_MASKING) != 0u;
+				ktSettings.applicationSettings.inventSyncField_3 = (appFlags & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_3_MASKING) != 0u;
+				ktSettings.applicationSettings.inventSyncField_4 = (appFlags & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_4_MASKING) != 0u;
+				ktSettings.applicationSettings.inventSyncQuantity = (appFlags & (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_QTY_MASKING) != 0u;
+				ktSettings.applicationSettings.doNotSendCR = (appFlags & (uint)KTApplicationSettingsMasking.DO_NOT_SEND_CR_MASKING) != 0u;
+				ktSettings.applicationSettings.attachMasterSlaveFlag = (appFlags & (uint)KTApplicationSettingsMasking.ATTACH_MASTER_SLAVE_FLAG_MASKING) != 0u;
+				ktSettings.applicationSettings.wedgeWithCopyPaste = (appFlags & (uint)KTApplicationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING) != 0u;
 
 				appSynchronizeFieldSettings.isFirstFieldSync = ktSettings.applicationSettings.inventSyncField_1;
 				appSynchronizeFieldSettings.isSecondFieldSync = ktSettings.applicationSettings.inventSyncField_2;
@@ -213,9 +213,9 @@ namespace ValneNex
 				ktSettings.connectedComPort = readValue("Connected COM Port");
 
 				uint dataDelimiter = readValue("Data Delimiter");
-				if (dataDelimiter > 4u)
+				if (dataDelimiter > (uint)DataDelimiter.Pipe)
 				{
-					dataDelimiter = 0u;
+					dataDelimiter = (uint)DataDelimiter.Tab;
 				}
 				ktSettings.dataDelimiter = (DataDelimiter)dataDelimiter;
 
@@ -239,25 +239,25 @@ namespace ValneNex
 				}
 
 				uint locationOfQuantity = readValue("Location of Quantity");
-				if (locationOfQuantity > 1u)
+				if (locationOfQuantity > (uint)AttachQuantityLocation.Start_Of_Field)
 				{
-					locationOfQuantity = 0u;
+					locationOfQuantity = (uint)AttachQuantityLocation.End_Of_Field;
 				}
 				ktSettings.locationOfQuantity = (AttachQuantityLocation)locationOfQuantity;
 
 				uint locationOfSerialNo = readValue("Location of Serial No");
-				if (locationOfSerialNo > 1u)
+				if (locationOfSerialNo > (uint)SerialNumberLocation.Start_Of_Record)
 				{
-					locationOfSerialNo = 0u;
+					locationOfSerialNo = (uint)SerialNumberLocation.End_Of_Record;
 				}
 				ktSettings.locationOfSerialNo = (SerialNumberLocation)locationOfSerialNo;
 
 				ktSettings.minimumBarcodeLength = readValue("Minimum BarCode Length");
 
 				uint orderOfData = readValue("Order of Data");
-				if (orderOfData > 5u)
+				if (orderOfData > (uint)DataOrder.Timestamp_Type_Data)
 				{
-					orderOfData = 0u;
+					orderOfData = (uint)DataOrder.Type_Data_Timestamp;
 				}
 				ktSettings.orderOfData = (DataOrder)orderOfData;
 
@@ -265,9 +265,9 @@ namespace ValneNex
 				ktSettings.readingTimeout = readValue("Reading Timeout");
 
 				uint recordDelimiter = readValue("Record Delimiter");
-				if (recordDelimiter > 4u)
+				if (recordDelimiter > (uint)RecordDelimiter.CRandLF)
 				{
-					recordDelimiter = 0u;
+					recordDelimiter = (uint)RecordDelimiter.None;
 				}
 				ktSettings.recordDelimiter = (RecordDelimiter)recordDelimiter;
 
@@ -280,68 +280,68 @@ namespace ValneNex
 
 				uint syncFlags = readValue("Synchronization Settings");
 				ktSettings.synchronizationSettings = default(KTSynchronizationSettings);
-				ktSettings.synchronizationSettings.useSelectedPort = (syncFlags & 0x1u) != 0u;
-				ktSettings.synchronizationSettings.autoConnect = (syncFlags & 0x2u) != 0u;
-				ktSettings.synchronizationSettings.openConnect = (syncFlags & 0x4u) != 0u;
-				ktSettings.synchronizationSettings.saveToFile = (syncFlags & 0x8u) != 0u;
-				ktSettings.synchronizationSettings.defaultLocation = (syncFlags & 0x10u) != 0u;
-				ktSettings.synchronizationSettings.specifyLocation = (syncFlags & 0x20u) != 0u;
-				ktSettings.synchronizationSettings.attachType = (syncFlags & 0x40u) != 0u;
-				ktSettings.synchronizationSettings.attachTimestamp = (syncFlags & 0x80u) != 0u;
-				ktSettings.synchronizationSettings.eraseDataFile = (syncFlags & 0x100u) != 0u;
-				ktSettings.synchronizationSettings.sendToApplication = (syncFlags & 0x200u) != 0u;
-				ktSettings.synchronizationSettings.activeWindow = (syncFlags & 0x400u) != 0u;
-				ktSettings.synchronizationSettings.notepad = (syncFlags & 0x800u) != 0u;
-				ktSettings.synchronizationSettings.excel = (syncFlags & 0x1000u) != 0u;
-				ktSettings.synchronizationSettings.userDefinedApp = (syncFlags & 0x2000u) != 0u;
-				ktSettings.synchronizationSettings.sendDataOnlyNewData = (syncFlags & 0x4000u) != 0u;
-				ktSettings.synchronizationSettings.autoSyncWhenConnected = (syncFlags & 0x8000u) != 0u;
-				ktSettings.synchronizationSettings.attachSerialNo = (syncFlags & 0x10000u) != 0u;
-				ktSettings.synchronizationSettings.syncSystemTime = (syncFlags & 0x20000u) != 0u;
-				ktSettings.synchronizationSettings.wedgeMode = (syncFlags & 0x40000u) != 0u;
-				ktSettings.synchronizationSettings.wedgeKeepData = (syncFlags & 0x80000u) != 0u;
-				ktSettings.synchronizationSettings.wedgeKeepDataIfSent = (syncFlags & 0x100000u) != 0u;
-				ktSettings.synchronizationSettings.lastConnect = (syncFlags & 0x200000u) != 0u;
-				ktSettings.synchronizationSettings.beepWhileSync = (syncFlags & 0x400000u) != 0u;
-				ktSettings.synchronizationSettings.confirmConnection = (syncFlags & 0x800000u) != 0u;
-				ktSettings.synchronizationSettings.confirmSync = (syncFlags & 0x1000000u) != 0u;
-				ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent = (syncFlags & 0x2000000u) != 0u;
-				ktSettings.synchronizationSettings.burstModeSync = (syncFlags & 0x4000000u) != 0u;
-				ktSettings.synchronizationSettings.minimizeOnStart = (syncFlags & 0x8000000u) != 0u;
-				ktSettings.synchronizationSettings.keepBTConnection = (syncFlags & 0x10000000u) != 0u;
-				ktSettings.synchronizationSettings.wedgeWithCopyPaste = (syncFlags & 0x20000000u) != 0u;
-				ktSettings.synchronizationSettings.filenamewithserial = (syncFlags & 0x40000000u) != 0u;
+				ktSettings.synchronizationSettings.useSelectedPort = (syncFlags & (uint)KTSynchronizationSettingsMasking.USE_SELECTED_PORT_MASKING) != 0u;
+				ktSettings.synchronizationSettings.autoConnect = (syncFlags & (uint)KTSynchronizationSettingsMasking.AUTO_CONNECT_MASKING) != 0u;
+				ktSettings.synchronizationSettings.openConnect = (syncFlags & (uint)KTSynchronizationSettingsMasking.OPEN_CONNECT_MASKING) != 0u;
+				ktSettings.synchronizationSettings.saveToFile = (syncFlags & (uint)KTSynchronizationSettingsMasking.SAVE_TO_FILE_MASKING) != 0u;
+				ktSettings.synchronizationSettings.defaultLocation = (syncFlags & (uint)KTSynchronizationSettingsMasking.DEFAULT_LOCATION_MASKING) != 0u;
+				ktSettings.synchronizationSettings.specifyLocation = (syncFlags & (uint)KTSynchronizationSettingsMasking.SPECIFY_LOCATION_MASKING) != 0u;
+				ktSettings.synchronizationSettings.attachType = (syncFlags & (uint)KTSynchronizationSettingsMasking.ATTACH_TYPE_MASKING) != 0u;
+				ktSettings.synchronizationSettings.attachTimestamp = (syncFlags & (uint)KTSynchronizationSettingsMasking.ATTACH_TIME_STAMP_MASKING) != 0u;
+				ktSettings.synchronizationSettings.eraseDataFile = (syncFlags & (uint)KTSynchronizationSettingsMasking.ERASE_DATA_FILE_MASKING) != 0u;
+				ktSettings.synchronizationSettings.sendToApplication = (syncFlags & (uint)KTSynchronizationSettingsMasking.SEND_TO_APPLICATION_MASKING) != 0u;
+				ktSettings.synchronizationSettings.activeWindow = (syncFlags & (uint)KTSynchronizationSettingsMasking.ACTIVE_WINDOW_MASKING) != 0u;
+				ktSettings.synchronizationSettings.notepad = (syncFlags & (uint)KTSynchronizationSettingsMasking.NOTEPAD_MASKING) != 0u;
+				ktSettings.synchronizationSettings.excel = (syncFlags & (uint)KTSynchronizationSettingsMasking.EXCEL_MASKING) != 0u;
+				ktSettings.synchronizationSettings.userDefinedApp = (syncFlags & (uint)KTSynchronizationSettingsMasking.USER_DEFINED_APP_MASKING) != 0u;
+				ktSettings.synchronizationSettings.sendDataOnlyNewData = (syncFlags & (uint)KTSynchronizationSettingsMasking.SEND_DATA_ONLY_NEW_DATA_MASKING) != 0u;
+				ktSettings.synchronizationSettings.autoSyncWhenConnected = (syncFlags & (uint)KTSynchronizationSettingsMasking.AUTO_SYNC_WHEN_CONNECTED_MASKING) != 0u;
+				ktSettings.synchronizationSettings.attachSerialNo = (syncFlags & (uint)KTSynchronizationSettingsMasking.ATTACH_SERIAL_NO_MASKING) != 0u;
+				ktSettings.synchronizationSettings.syncSystemTime = (syncFlags & (uint)KTSynchronizationSettingsMasking.SYNC_SYSTEM_TIME_MASKING) != 0u;
+				ktSettings.synchronizationSettings.wedgeMode = (syncFlags & (uint)KTSynchronizationSettingsMasking.WEDGE_MODE_MASKING) != 0u;
+				ktSettings.synchronizationSettings.wedgeKeepData = (syncFlags & (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_MASKING) != 0u;
+				ktSettings.synchronizationSettings.wedgeKeepDataIfSent = (syncFlags & (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_SENT_MASKING) != 0u;
+				ktSettings.synchronizationSettings.lastConnect = (syncFlags & (uint)KTSynchronizationSettingsMasking.LAST_CONNECT_MASKING) != 0u;
+				ktSettings.synchronizationSettings.beepWhileSync = (syncFlags & (uint)KTSynchronizationSettingsMasking.BEEP_WHILE_SYNC_MASKING) != 0u;
+				ktSettings.synchronizationSettings.confirmConnection = (syncFlags & (uint)KTSynchronizationSettingsMasking.CONFIRM_CONNECTION_MASKING) != 0u;
+				ktSettings.synchronizationSettings.confirmSync = (syncFlags & (uint)KTSynchronizationSettingsMasking.CONFIRM_SYNC_MASKING) != 0u;
+				ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent = (syncFlags & (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_NOT_SENT_MASKING) != 0u;
+				ktSettings.synchronizationSettings.burstModeSync = (syncFlags & (uint)KTSynchronizationSettingsMasking.BURST_MODE_SYNC_MASKING) != 0u;
+				ktSettings.synchronizationSettings.minimizeOnStart = (syncFlags & (uint)KTSynchronizationSettingsMasking.MINIMIZE_ON_START_MASKING) != 0u;
+				ktSettings.synchronizationSettings.keepBTConnection = (syncFlags & (uint)KTSynchronizationSettingsMasking.KEEP_BT_CONNECTION_MASKING) != 0u;
+				ktSettings.synchronizationSettings.wedgeWithCopyPaste = (syncFlags & (uint)KTSynchronizationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING) != 0u;
+				ktSettings.synchronizationSettings.filenamewithserial = (syncFlags & (uint)KTSynchronizationSettingsMasking.FILENAME_WITH_SERIAL_MASKING) != 0u;
 
 				ktSettings.userDefineApplication = readString("Userdefined Application");
 				ktSettings.userDefineAppTitle = readString("Userdefined App Title");
 
 				uint operationType = readValue("Operation Type");
-				if (operationType > 1u)
+				if (operationType > (uint)OperationType.Multiple)
 				{
-					operationType = 0u;
+					operationType = (uint)OperationType.Single;
 				}
 				ktSettings.operationType = (OperationType)operationType;
 
 				uint operationMode = readValue("Operation Mode");
-				if (operationMode > 1u)
+				if (operationMode > (uint)OperationMode.Manual)
 				{
-					operationMode = 0u;
+					operationMode = (uint)OperationMode.Automatic;
 				}
 				ktSettings.operationMode = (OperationMode)operationMode;
 
 				uint selectionMode = readValue("Selection Mode");
-				if (selectionMode > 1u)
+				if (selectionMode > (uint)SelectionMode.Selected)
 				{
-					selectionMode = 0u;
+					selectionMode = (uint)SelectionMode.All;
 				}
 				ktSettings.selectionMode = (SelectionMode)selectionMode;
 
 				ktSettings.socialDistanceBeep = readValue("Social Distance Beep");
 
 				uint dataDestination = readValue("Data Destination");
-				if (dataDestination > 5u)
+				if (dataDestination > (uint)DataDestination.Application)
 				{
-					dataDestination = 0u;
+					dataDestination = (uint)DataDestination.File;
 				}
 				ktSettings.dataDestination = (DataDestination)dataDestination;
 
@@ -378,23 +378,23 @@ namespace ValneNex
 				ktSettings.applicationSettings.inventSyncField_4 = appSynchronizeFieldSettings.isFourthFieldSync;
 
 				uint appFlags = 0u;
-				if (ktSettings.applicationSettings.attachQty) appFlags |= 0x1u;
-				if (ktSettings.applicationSettings.syncNonCompliantData) appFlags |= 0x2u;
-				if (ktSettings.applicationSettings.combineStepData) appFlags |= 0x4u;
-				if (!ktSettings.applicationSettings.syncNormalData) appFlags |= 0x8u;
-				if (!ktSettings.applicationSettings.syncApplicationData) appFlags |= 0x10u;
-				if (ktSettings.applicationSettings.attachZeroQty) appFlags |= 0x20u;
-				if (ktSettings.applicationSettings.syncZeroQty) appFlags |= 0x40u;
-				if (ktSettings.applicationSettings.appendDataToFile) appFlags |= 0x80u;
-				if (ktSettings.applicationSettings.separateDateTime) appFlags |= 0x100u;
-				if (ktSettings.applicationSettings.inventSyncField_1) appFlags |= 0x200u;
-				if (ktSettings.applicationSettings.inventSyncField_2) appFlags |= 0x400u;
-				if (ktSettings.applicationSettings.inventSyncField_3) appFlags |= 0x800u;
-				if (ktSettings.applicationSettings.inventSyncField_4) appFlags |= 0x1000u;
-				if (ktSettings.applicationSettings.inventSyncQuantity) appFlags |= 0x2000u;
-				if (ktSettings.applicationSettings.doNotSendCR) appFlags |= 0x4000u;
-				if (ktSettings.applicationSettings.attachMasterSlaveFlag) appFlags |= 0x8000u;
-				if (ktSettings.applicationSettings.wedgeWithCopyPaste) appFlags |= 0x10000u;
+				if (ktSettings.applicationSettings.attachQty) appFlags |= (uint)KTApplicationSettingsMasking.ATTACH_QTY_MASKING;
+				if (ktSettings.applicationSettings.syncNonCompliantData) appFlags |= (uint)KTApplicationSettingsMasking.SYNC_NON_COMPLIANT_DATA_MASKING;
+				if (ktSettings.applicationSettings.combineStepData) appFlags |= (uint)KTApplicationSettingsMasking.COMBINE_STEP_DATA_MASKING;
+				if (!ktSettings.applicationSettings.syncNormalData) appFlags |= (uint)KTApplicationSettingsMasking.SYNC_NORMAL_DATA_MASKING;
+				if (!ktSettings.applicationSettings.syncApplicationData) appFlags |= (uint)KTApplicationSettingsMasking.SYNC_APPLICATION_DATA_MASKING;
+				if (ktSettings.applicationSettings.attachZeroQty) appFlags |= (uint)KTApplicationSettingsMasking.ATTACH_ZERO_QTY_MASKING;
+				if (ktSettings.applicationSettings.syncZeroQty) appFlags |= (uint)KTApplicationSettingsMasking.SYNC_ZERO_QTY_MASKING;
+				if (ktSettings.applicationSettings.appendDataToFile) appFlags |= (uint)KTApplicationSettingsMasking.APPEND_DATA_TO_FILE_MASKING;
+				if (ktSettings.applicationSettings.separateDateTime) appFlags |= (uint)KTApplicationSettingsMasking.SEPARATE_DATA_TIME_MASKING;
+				if (ktSettings.applicationSettings.inventSyncField_1) appFlags |= (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_1_MASKING;
+				if (ktSettings.applicationSettings.inventSyncField_2) appFlags |= (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_2_MASKING;
+				if (ktSettings.applicationSettings.inventSyncField_3) appFlags |= (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_3_MASKING;
+				if (ktSettings.applicationSettings.inventSyncField_4) appFlags |= (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_FIELD_4_MASKING;
+				if (ktSettings.applicationSettings.inventSyncQuantity) appFlags |= (uint)KTApplicationSettingsMasking.INVENTORY_SYNC_QTY_MASKING;
+				if (ktSettings.applicationSettings.doNotSendCR) appFlags |= (uint)KTApplicationSettingsMasking.DO_NOT_SEND_CR_MASKING;
+				if (ktSettings.applicationSettings.attachMasterSlaveFlag) appFlags |= (uint)KTApplicationSettingsMasking.ATTACH_MASTER_SLAVE_FLAG_MASKING;
+				if (ktSettings.applicationSettings.wedgeWithCopyPaste) appFlags |= (uint)KTApplicationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING;
 				writeValue("Application Settings", appFlags);
 
 				writeValue("Barcode Delay", ktSettings.barcodeDelay);
@@ -430,37 +430,37 @@ namespace ValneNex
 				writeValue("SymbologySelection", ktSettings.symbologySelection);
 
 				uint syncFlags = 0u;
-				if (ktSettings.synchronizationSettings.useSelectedPort) syncFlags |= 0x1u;
-				if (ktSettings.synchronizationSettings.autoConnect) syncFlags |= 0x2u;
-				if (ktSettings.synchronizationSettings.openConnect) syncFlags |= 0x4u;
-				if (ktSettings.synchronizationSettings.saveToFile) syncFlags |= 0x8u;
-				if (ktSettings.synchronizationSettings.defaultLocation) syncFlags |= 0x10u;
-				if (ktSettings.synchronizationSettings.specifyLocation) syncFlags |= 0x20u;
-				if (ktSettings.synchronizationSettings.attachType) syncFlags |= 0x40u;
-				if (ktSettings.synchronizationSettings.attachTimestamp) syncFlags |= 0x80u;
-				if (ktSettings.synchronizationSettings.eraseDataFile) syncFlags |= 0x100u;
-				if (ktSettings.synchronizationSettings.sendToApplication) syncFlags |= 0x200u;
-				if (ktSettings.synchronizationSettings.activeWindow) syncFlags |= 0x400u;
-				if (ktSettings.synchronizationSettings.notepad) syncFlags |= 0x800u;
-				if (ktSettings.synchronizationSettings.excel) syncFlags |= 0x1000u;
-				if (ktSettings.synchronizationSettings.userDefinedApp) syncFlags |= 0x2000u;
-				if (ktSettings.synchronizationSettings.sendDataOnlyNewData) syncFlags |= 0x4000u;
-				if (ktSettings.synchronizationSettings.autoSyncWhenConnected) syncFlags |= 0x8000u;
-				if (ktSettings.synchronizationSettings.attachSerialNo) syncFlags |= 0x10000u;
-				if (ktSettings.synchronizationSettings.syncSystemTime) syncFlags |= 0x20000u;
-				if (ktSettings.synchronizationSettings.wedgeMode) syncFlags |= 0x40000u;
-				if (ktSettings.synchronizationSettings.wedgeKeepData) syncFlags |= 0x80000u;
-				if (ktSettings.synchronizationSettings.wedgeKeepDataIfSent) syncFlags |= 0x100000u;
-				if (ktSettings.synchronizationSettings.lastConnect) syncFlags |= 0x200000u;
-				if (ktSettings.synchronizationSettings.beepWhileSync) syncFlags |= 0x400000u;
-				if (ktSettings.synchronizationSettings.confirmConnection) syncFlags |= 0x800000u;
-				if (ktSettings.synchronizationSettings.confirmSync) syncFlags |= 0x1000000u;
-				if (ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent) syncFlags |= 0x2000000u;
-				if (ktSettings.synchronizationSettings.burstModeSync) syncFlags |= 0x4000000u;
-				if (ktSettings.synchronizationSettings.minimizeOnStart) syncFlags |= 0x8000000u;
-				if (ktSettings.synchronizationSettings.keepBTConnection) syncFlags |= 0x10000000u;
-				if (ktSettings.synchronizationSettings.wedgeWithCopyPaste) syncFlags |= 0x20000000u;
-				if (ktSettings.synchronizationSettings.filenamewithserial) syncFlags |= 0x40000000u;
+				if (ktSettings.synchronizationSettings.useSelectedPort) syncFlags |= (uint)KTSynchronizationSettingsMasking.USE_SELECTED_PORT_MASKING;
+				if (ktSettings.synchronizationSettings.autoConnect) syncFlags |= (uint)KTSynchronizationSettingsMasking.AUTO_CONNECT_MASKING;
+				if (ktSettings.synchronizationSettings.openConnect) syncFlags |= (uint)KTSynchronizationSettingsMasking.OPEN_CONNECT_MASKING;
+				if (ktSettings.synchronizationSettings.saveToFile) syncFlags |= (uint)KTSynchronizationSettingsMasking.SAVE_TO_FILE_MASKING;
+				if (ktSettings.synchronizationSettings.defaultLocation) syncFlags |= (uint)KTSynchronizationSettingsMasking.DEFAULT_LOCATION_MASKING;
+				if (ktSettings.synchronizationSettings.specifyLocation) syncFlags |= (uint)KTSynchronizationSettingsMasking.SPECIFY_LOCATION_MASKING;
+				if (ktSettings.synchronizationSettings.attachType) syncFlags |= (uint)KTSynchronizationSettingsMasking.ATTACH_TYPE_MASKING;
+				if (ktSettings.synchronizationSettings.attachTimestamp) syncFlags |= (uint)KTSynchronizationSettingsMasking.ATTACH_TIME_STAMP_MASKING;
+				if (ktSettings.synchronizationSettings.eraseDataFile) syncFlags |= (uint)KTSynchronizationSettingsMasking.ERASE_DATA_FILE_MASKING;
+				if (ktSettings.synchronizationSettings.sendToApplication) syncFlags |= (uint)KTSynchronizationSettingsMasking.SEND_TO_APPLICATION_MASKING;
+				if (ktSettings.synchronizationSettings.activeWindow) syncFlags |= (uint)KTSynchronizationSettingsMasking.ACTIVE_WINDOW_MASKING;
+				if (ktSettings.synchronizationSettings.notepad) syncFlags |= (uint)KTSynchronizationSettingsMasking.NOTEPAD_MASKING;
+				if (ktSettings.synchronizationSettings.excel) syncFlags |= (uint)KTSynchronizationSettingsMasking.EXCEL_MASKING;
+				if (ktSettings.synchronizationSettings.userDefinedApp) syncFlags |= (uint)KTSynchronizationSettingsMasking.USER_DEFINED_APP_MASKING;
+				if (ktSettings.synchronizationSettings.sendDataOnlyNewData) syncFlags |= (uint)KTSynchronizationSettingsMasking.SEND_DATA_ONLY_NEW_DATA_MASKING;
+				if (ktSettings.synchronizationSettings.autoSyncWhenConnected) syncFlags |= (uint)KTSynchronizationSettingsMasking.AUTO_SYNC_WHEN_CONNECTED_MASKING;
+				if (ktSettings.synchronizationSettings.attachSerialNo) syncFlags |= (uint)KTSynchronizationSettingsMasking.ATTACH_SERIAL_NO_MASKING;
+				if (ktSettings.synchronizationSettings.syncSystemTime) syncFlags |= (uint)KTSynchronizationSettingsMasking.SYNC_SYSTEM_TIME_MASKING;
+				if (ktSettings.synchronizationSettings.wedgeMode) syncFlags |= (uint)KTSynchronizationSettingsMasking.WEDGE_MODE_MASKING;
+				if (ktSettings.synchronizationSettings.wedgeKeepData) syncFlags |= (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_MASKING;
+				if (ktSettings.synchronizationSettings.wedgeKeepDataIfSent) syncFlags |= (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_SENT_MASKING;
+				if (ktSettings.synchronizationSettings.lastConnect) syncFlags |= (uint)KTSynchronizationSettingsMasking.LAST_CONNECT_MASKING;
+				if (ktSettings.synchronizationSettings.beepWhileSync) syncFlags |= (uint)KTSynchronizationSettingsMasking.BEEP_WHILE_SYNC_MASKING;
+				if (ktSettings.synchronizationSettings.confirmConnection) syncFlags |= (uint)KTSynchronizationSettingsMasking.CONFIRM_CONNECTION_MASKING;
+				if (ktSettings.synchronizationSettings.confirmSync) syncFlags |= (uint)KTSynchronizationSettingsMasking.CONFIRM_SYNC_MASKING;
+				if (ktSettings.synchronizationSettings.wedgeKeepDataIfNotSent) syncFlags |= (uint)KTSynchronizationSettingsMasking.WEDGE_KEEP_DATA_IF_NOT_SENT_MASKING;
+				if (ktSettings.synchronizationSettings.burstModeSync) syncFlags |= (uint)KTSynchronizationSettingsMasking.BURST_MODE_SYNC_MASKING;
+				if (ktSettings.synchronizationSettings.minimizeOnStart) syncFlags |= (uint)KTSynchronizationSettingsMasking.MINIMIZE_ON_START_MASKING;
+				if (ktSettings.synchronizationSettings.keepBTConnection) syncFlags |= (uint)KTSynchronizationSettingsMasking.KEEP_BT_CONNECTION_MASKING;
+				if (ktSettings.synchronizationSettings.wedgeWithCopyPaste) syncFlags |= (uint)KTSynchronizationSettingsMasking.WEDGE_WITH_COPY_PASTE_MASKING;
+				if (ktSettings.synchronizationSettings.filenamewithserial) syncFlags |= (uint)KTSynchronizationSettingsMasking.FILENAME_WITH_SERIAL_MASKING;
 				writeValue("Synchronization Settings", syncFlags);
 
 				writeString("Userdefined Application", ktSettings.userDefineApplication);

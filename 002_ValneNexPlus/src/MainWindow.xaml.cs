@@ -176,7 +176,7 @@ namespace ValneNex
         private void _btnFile_Click(object sender, RoutedEventArgs e)
         {
             FileMenu fileMenu = new FileMenu();
-            fileMenu.del = () => KDCReaderWrapperList;
+            fileMenu.requestKDCReaderWrapperList = () => KDCReaderWrapperList;
             fileMenu.ShowDialog(this, KDCReaderWrapperList);
         }
 

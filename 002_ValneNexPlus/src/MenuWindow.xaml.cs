@@ -138,7 +138,7 @@ namespace ValneNex
                 };
                 bw.RunWorkerAsync();
             };
-            loaderWindow.Owner = (Window)(App.Current.MainWindow);
+            loaderWindow.Owner = App.Current.MainWindow;
             loaderWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             loaderWindow.ShowDialog();
         }
@@ -183,20 +183,20 @@ namespace ValneNex
 
         private void _btnMenuMSR_Click(object sender, RoutedEventArgs e)
         {
-            MSRMenu mSRMenu = new MSRMenu();
-            mSRMenu.ShowDialog(this, _kdcReaderWrapper);
+            MSRMenu msrMenu = new MSRMenu();
+            msrMenu.ShowDialog(this, _kdcReaderWrapper);
         }
 
         private void _btnMenuNFC_Click(object sender, RoutedEventArgs e)
         {
-            NFCMenu nFCMenu = new NFCMenu();
-            nFCMenu.ShowDialog(this, _kdcReaderWrapper);
+            NFCMenu nfcMenu = new NFCMenu();
+            nfcMenu.ShowDialog(this, _kdcReaderWrapper);
         }
 
         private void _btnMenuUHF_Click(object sender, RoutedEventArgs e)
         {
-            UHFMenu uHFMenu = new UHFMenu();
-            uHFMenu.ShowDialog(this, _kdcReaderWrapper);
+            UHFMenu uhfMenu = new UHFMenu();
+            uhfMenu.ShowDialog(this, _kdcReaderWrapper);
         }
 
         private void _btnMenuSocialDistanceFinding_Click(object sender, RoutedEventArgs e)

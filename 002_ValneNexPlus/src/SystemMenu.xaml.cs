@@ -282,7 +282,7 @@ namespace ValneNex
                         _chkBoxSystemMenuBarcode.IsChecked = _menuBarcodeSystemMenuEntry;
 
                         _chkBoxSystemOTGMode.IsEnabled = _usbModeSystemMenuEntry > -1;
-                        _chkBoxSystemOTGMode.IsChecked = (_usbModeSystemMenuEntry == (int)0x0002);
+                        _chkBoxSystemOTGMode.IsChecked = (_usbModeSystemMenuEntry == 0x0002);
 
                         _comboBoxSystemLanguage.IsEnabled = _kdcReaderWrapper.IsMultiLanguageSupported;
                         _comboBoxSystemLanguage.SelectedIndex = ((int)_languageSystemMenuEntry < 2) ? (int)_languageSystemMenuEntry : (int)_languageSystemMenuEntry - 1;
@@ -363,8 +363,7 @@ namespace ValneNex
 
                             if ((int)languageSystemMenuEntryNew > 1)
                             {
-                                var lang = languageSystemMenuEntryNew;
-                                languageSystemMenuEntryNew = ++lang;
+                                languageSystemMenuEntryNew++;
                             }
 
                             // The list leaves Korean out on a Japanese KDC180

@@ -16,17 +16,17 @@ namespace ValneNex.Common
         private const int MAX_2D_MAX_LENGTH = 2048;
 
         private bool is2dModel;
-        private bool isHaxinSupported;
+        private bool isHanxinSupported;
 
         public ValneNex.ApplicationProgram.FilterData filter { get; set; }
 
         #region Constructor|Destructor
-        public FilterSettings(bool is2dModel, bool isHaxinSupported)
+        public FilterSettings(bool is2dModel, bool isHanxinSupported)
         {
             InitializeComponent();
             Loaded += (sender, e) => DataContext = this;
             this.is2dModel = is2dModel;
-            this.isHaxinSupported = isHaxinSupported;
+            this.isHanxinSupported = isHanxinSupported;
 
             if (is2dModel)
             {
@@ -52,7 +52,7 @@ namespace ValneNex.Common
         {
             if (e.OriginalSource == _selectSymbolButton)
             {
-                SymbolSettings dialog = new SymbolSettings(filter.symbol, filter.symbol2, is2dModel, isHaxinSupported);
+                SymbolSettings dialog = new SymbolSettings(filter.symbol, filter.symbol2, is2dModel, isHanxinSupported);
                 if (dialog.ShowDialog() == true)
                 {
                     filter.symbol = dialog.symbol.symbol;

@@ -9,19 +9,19 @@ namespace ValneNex.Common
     public partial class SymbolSettings : Window
     {
         public ValneNex.ApplicationProgram.SymbolData symbol { get; }
-        private bool isHaxinSupported;
+        private bool isHanxinSupported;
 
         #region Constructor|Destructor
         public SymbolSettings(uint symbol1, uint symbol2, bool is2dModel, bool isHanxinSupported)
         {
             InitializeComponent();
-            this.isHaxinSupported = isHanxinSupported;
+            this.isHanxinSupported = isHanxinSupported;
 
             if (is2dModel)
             {
                 _grid2DModel.Visibility = Visibility.Visible;
                 this.symbol = new ValneNex.ApplicationProgram.Symbol2Data(symbol1, symbol2, true);
-                if (!isHaxinSupported)
+                if (!isHanxinSupported)
                 {
                     _hanxinSymbol.IsEnabled = false;
                     ((ValneNex.ApplicationProgram.Symbol2Data)this.symbol).hanxin = false;
@@ -52,7 +52,7 @@ namespace ValneNex.Common
 
         private void _RadioButton_SelectAll_Click(object sender, RoutedEventArgs e)
         {
-            symbol.SelectAll(this.isHaxinSupported);
+            symbol.SelectAll(this.isHanxinSupported);
         }
 
         private void _RadioButton_UnselectAll_Click(object sender, RoutedEventArgs e)

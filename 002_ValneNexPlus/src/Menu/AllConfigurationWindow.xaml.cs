@@ -15,7 +15,7 @@ namespace ValneNex.Menu
 {
     public partial class AllConfigurationWindow : Window
     {
-        public RequestKDCReaderWrapperList del = null;
+        public RequestKDCReaderWrapperList requestKDCReaderWrapperList = null;
         const int WAIT_TIME_RESET_DEVICE = 500;
         const int WAIT_TIME_DISPLAY_MESSAGE = 1000;
         const string ELNOTRA_AES128_DEFAULT_KEY = "YOUR_16BYTE_KEY!";
@@ -39,7 +39,7 @@ namespace ValneNex.Menu
 
         private void RefreshWrapperList()
         {
-            ObservableCollection<KDCReaderWrapper> list = del?.Invoke();
+            ObservableCollection<KDCReaderWrapper> list = requestKDCReaderWrapperList?.Invoke();
             availWrapperList.Clear();
             foreach (KDCReaderWrapper wrapper in list)
             {

@@ -26,7 +26,7 @@ namespace ValneNex.Menu
         private const int MIN_BITMAP_INDEX = 1;
         private const int MAX_BITMAP_COUNT = 100;
 
-        public RequestKDCReaderWrapperList del;
+        public RequestKDCReaderWrapperList requestKDCReaderWrapperList;
 
         private List<KDCReaderWrapper> availWrapperList = new List<KDCReaderWrapper>();
 
@@ -51,7 +51,7 @@ namespace ValneNex.Menu
 
         private void RefreshWrapperList()
         {
-            ObservableCollection<KDCReaderWrapper> list = this.del?.Invoke();
+            ObservableCollection<KDCReaderWrapper> list = this.requestKDCReaderWrapperList?.Invoke();
             this.availWrapperList.Clear();
 
             // Get availble wrapper

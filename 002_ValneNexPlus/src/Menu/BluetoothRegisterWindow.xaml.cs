@@ -17,7 +17,7 @@ namespace ValneNex.Menu
     {
         private const Int32 BLUETOOTH_DEVICE_LIST_SIZE = 10;
         
-        public RequestKDCReaderWrapperList del;
+        public RequestKDCReaderWrapperList requestKDCReaderWrapperList;
 
         public List<BluetoothRegisterData> RegisterDataList { get; } = new List<BluetoothRegisterData>(BLUETOOTH_DEVICE_LIST_SIZE);
 
@@ -46,7 +46,7 @@ namespace ValneNex.Menu
 
         private void RefreshWrapperList()
         {
-            var list = del?.Invoke();
+            var list = requestKDCReaderWrapperList?.Invoke();
 
             availWrapperList.Clear();
 

@@ -37,7 +37,7 @@ namespace ValneNex.Menu
         private const int FONT_PAGE_SIZE = 1024 * 4;
         
 
-        public RequestKDCReaderWrapperList del;
+        public RequestKDCReaderWrapperList requestKDCReaderWrapperList;
 
         private KDCReaderWrapper readerWrapper;
         private List<KDCReaderWrapper> availWrapperList = new List<KDCReaderWrapper>();
@@ -75,7 +75,7 @@ namespace ValneNex.Menu
 
         private void RefreshWrapperList()
         {
-            var list = del?.Invoke();
+            var list = requestKDCReaderWrapperList?.Invoke();
 
             availWrapperList.Clear();
 
