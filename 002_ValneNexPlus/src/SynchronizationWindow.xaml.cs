@@ -455,7 +455,7 @@ namespace ValneNex
                 Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
                 dlg.Multiselect = false;
                 dlg.Filter = "BarCode Data Files (*.txt)|*.txt|All Files (*.*)|*.*||";
-                dlg.FileName = @"C:\myData\ValneNex Plus\sn_timestamp.txt";
+                dlg.FileName = AppData.DefaultFilePath;
                 dlg.CheckPathExists = false;
                 dlg.CheckFileExists = false;
 

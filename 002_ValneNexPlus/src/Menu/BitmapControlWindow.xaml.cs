@@ -198,13 +198,13 @@ namespace ValneNex.Menu
         {
             int i, j;
             int index = 0;
-            int dataSize = 768;
+            int dataSize = BITMAP_SIZE;
             int dataHeight = BITMAP_HEIGHT;
             
             if (buffer.Length < 700)
             {
                 dataSize = BITMAP_SIZE_64x48;
-                dataHeight = 8;
+                dataHeight = BITMAP_HEIGHT_64x48;
             }
             byte[] src = new byte[dataSize];
             byte[] tmp = new byte[dataSize];
@@ -218,7 +218,7 @@ namespace ValneNex.Menu
             {
                 for (j = 0; j < dataHeight; j++)
                 {
-                    tmp[index++] = src[(47 - i) * dataHeight + j];
+                    tmp[index++] = src[(BITMAP_WIDTH - 1 - i) * dataHeight + j];
                 }
             }
 
